@@ -17,20 +17,6 @@ using StatAlterationList = System.Collections.Generic.List< Game.StatAlteration 
 using StatEffectHandlerList = System.Collections.Generic.List< Game.StatEffectHandler >;
 using CollisionShapeList = System.Collections.Generic.List< Collision.CollisionShape >;
 
-/// <summary>
-/// Marker type with a single value. The private constructor means code outside this class cannot
-/// create another, so callers can only use VOID.
-/// </summary>
-public class VoidType
-{
-	private VoidType() 
-	{
-
-	}
-
-	public static VoidType VOID = new VoidType();
-}
-
 public class GameLoop : MonoBehaviour
 {
 	/// <summary>

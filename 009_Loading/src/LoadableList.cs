@@ -117,7 +117,7 @@ namespace Loading {
         newInstance = CreateInstance<T, LoadableAudioClip>(loadParamName, defaultVal, loadCallback);
       } else if (valueType.IsEnum) {
         newInstance = CreateInstance<T, LoadableEnum>(loadParamName, defaultVal, loadCallback);
-      } else if (typeof (CustomEnum<>).MakeGenericType(valueType).IsAssignableFrom(valueType)) {
+      } else if (valueType.BaseType != null && valueType.BaseType.IsGenericType && valueType.BaseType.GetGenericTypeDefinition() == typeof (CustomEnum<>)) {
         newInstance = CreateInstance<T, LoadableCustomEnum>(loadParamName, defaultVal, loadCallback);
       } else if (LoadableUtil.IsLoadableObject(valueType) || LoadableUtil.IsLoadableSubclassedObject(valueType)) {
         newInstance = CreateInstance<T, LoadableObject>(loadParamName, defaultVal, loadCallback);

@@ -62,7 +62,7 @@ namespace Loading
                 JsonNode rootJsonNode = Json.Parse(json);
 
                 // load the LoadableObject from the Json Node
-                LoadableData objData = LoadableData.FromJson(rootJsonNode);
+                LoadableData objData = LoadableData.FromJson(rootJsonNode, false);
                 // Type info must be set before updateLoadables and loadValues, which run in that
                 // order.
                 objData.setLoadableTypeInfo(objType);
@@ -142,7 +142,7 @@ namespace Loading
                 LoadableData objData = null;
                 // Follows the same pattern: null means not done yet, and the first non-null value
                 // is the loaded data.
-                foreach (LoadableData loadableData in LoadableData.IterativeFromJson(rootJsonNode))
+                foreach (LoadableData loadableData in LoadableData.IterativeFromJson(rootJsonNode, false))
                     if (loadableData != null)
                     {
                         objData = loadableData;
@@ -266,7 +266,7 @@ namespace Loading
 
             // load the LoadableObject from the Json Node
             LoadableData objData = null;
-            foreach (LoadableData loadableData in LoadableData.IterativeFromJson(rootJsonNode))
+            foreach (LoadableData loadableData in LoadableData.IterativeFromJson(rootJsonNode, false))
             {
                 yield return null;
                 if (loadableData != null)

@@ -95,18 +95,18 @@ namespace Loading {
     public override IEnumerable<VoidType> iterativeLoad(object target, Loadable valueLoadable) {
       // Yield before any reflection so each step of the load takes one iteration of the caller's
       // loop.
-      yield return new VoidType();
+      yield return VoidType.VOID;
 
       LoadableObjectSuperclass loadableObjectSuperclass = (LoadableObjectSuperclass)valueLoadable;
       // Hack because of generics.
       MethodInfo helperMethodAny =
               ReflectionUtil.GetAnyMethod(GetType(), "iterativeLoadHelper");
-      yield return new VoidType();
+      yield return VoidType.VOID;
 
       // Resolve the type from its stored FullName rather than valueType_, which is not restored by
       // IterativeFromJson.
       Type nonGenericSubType = ReflectionUtil.GetTypeFromFullName(typeAsString_);
-      yield return new VoidType();
+      yield return VoidType.VOID;
 
       MethodInfo helperMethodResolved = helperMethodAny.MakeGenericMethod(nonGenericSubType);
       // Note: Can't use a cast-less invoke because we can only iterate over a non-object return.
@@ -127,7 +127,7 @@ namespace Loading {
       foreach (object resultVal in valueLoadable.iterativeGetValue()) {
         if (resultVal == null) {
           // Wait for value to appear in iterativeGetValue().
-          yield return new VoidType();
+          yield return VoidType.VOID;
         }
         else {
           val_to_load = (T)resultVal;
@@ -185,7 +185,7 @@ namespace Loading {
       if (loadable_ != null) {
         foreach (VoidType voidVal in loadable_.iterativeUpdateLoadables()) {
           // One empty step per child step, so the caller can spread the update across frames.
-          yield return new VoidType();
+          yield return VoidType.VOID;
         }
       }
     }

@@ -1,0 +1,5 @@
+namespace Util {
+	public interface INamed {
+		string getName();
+	}
+}

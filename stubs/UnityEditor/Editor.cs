@@ -1,0 +1,82 @@
+// Stand-in for Unity's editor API (UnityEditor), the members the project calls. No user is at the
+// keyboard, so every field returns the value it was given; layout calls are counted, not drawn.
+using System;
+using UnityEngine;
+
+namespace UnityEditor {
+	public static class EditorGUI {
+		public static int indentLevel;
+	}
+
+	public static class EditorGUIUtility {
+		public static float labelWidth = 150f;
+	}
+
+	public static class EditorStyles {
+		public static GUIStyle foldout = new GUIStyle();
+		public static GUIStyle miniButtonLeft = new GUIStyle();
+		public static GUIStyle miniButtonMid = new GUIStyle();
+		public static GUIStyle miniButtonRight = new GUIStyle();
+	}
+
+	public static class EditorGUILayout {
+		/// <summary>Open horizontal groups; a host can check that begin and end pair up.</summary>
+		public static int horizontalDepth;
+		/// <summary>Number of controls drawn since start.</summary>
+		public static int controlsDrawn;
+
+		static T Draw<T>(T value) {
+			controlsDrawn++;
+			return value;
+		}
+
+		public static void BeginHorizontal() { horizontalDepth++; }
+		public static void EndHorizontal() { horizontalDepth--; }
+		public static void PrefixLabel(string label) { Draw(label); }
+		public static void LabelField(GUIContent label, params GUILayoutOption[] options) { Draw(label); }
+		public static float FloatField(float value, params GUILayoutOption[] options) { return Draw(value); }
+		public static float FloatField(string label, float value) { return Draw(value); }
+		public static int IntField(int value) { return Draw(value); }
+		public static string TextField(string text) { return Draw(text); }
+		public static bool Toggle(bool value) { return Draw(value); }
+		public static Color ColorField(Color value, params GUILayoutOption[] options) { return Draw(value); }
+		public static float Slider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return Draw(value); }
+		public static int Popup(int selectedIndex, string[] displayedOptions) { return Draw(selectedIndex); }
+		public static Enum EnumPopup(Enum selected) { return Draw(selected); }
+		public static UnityEngine.Object ObjectField(UnityEngine.Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) { return Draw(obj); }
+		public static bool Foldout(bool foldout, string content) { return Draw(foldout); }
+		public static bool Foldout(bool foldout, string content, GUIStyle style) { return Draw(foldout); }
+	}
+}
+
+namespace UnityEditor {
+	/// <summary>
+	/// Assets under Assets/Resources/ load through Resources.Load; each loaded asset keeps its path.
+	/// </summary>
+	public static class AssetDatabase {
+		const string RESOURCES_DIR = "Assets/Resources/";
+		static readonly System.Collections.Generic.Dictionary<UnityEngine.Object, string> Paths =
+			new System.Collections.Generic.Dictionary<UnityEngine.Object, string>();
+
+		public static T LoadAssetAtPath<T>(string assetPath) where T : UnityEngine.Object {
+			if (assetPath == null || !assetPath.StartsWith(RESOURCES_DIR)) {
+				return null;
+			}
+			string name = assetPath.Substring(RESOURCES_DIR.Length);
+			int dot = name.LastIndexOf('.');
+			if (dot > name.LastIndexOf('/')) {
+				name = name.Substring(0, dot);
+			}
+			T asset = Resources.Load<T>(name);
+			if (asset != null) {
+				Paths[asset] = assetPath;
+			}
+			return asset;
+		}
+
+		public static string GetAssetPath(UnityEngine.Object asset) {
+			string path;
+			return asset != null && Paths.TryGetValue(asset, out path) ? path : "";
+		}
+	}
+}
