@@ -296,6 +296,13 @@ namespace Collision {
 		public override void moveTo(Vector2 pos) {
 			move(pos - pos_);
 		}
+		public override float computeMomentOfInertia(){
+			float moment = 0;
+			foreach(CollisionShape s in shapes_){
+				moment += s.computeMomentOfInertia();
+			}
+			return moment;
+		}
 		public override object Clone(){
 			return new CollisionShapeAssembly(this);
 		}

@@ -6,6 +6,7 @@ using Gfx;
 using Math;
 using Scene;
 using Util;
+using Nav;
 
 namespace GameUtil {
   public static class DrawUtil {

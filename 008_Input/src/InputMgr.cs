@@ -907,6 +907,38 @@ namespace Input
 			keyboardListenersDelta_.Clear();
 		}
 		
+		private void addRemoveWheelListeners()
+		{
+			uint bitmask;
+			
+			int count = mouseWheelListenersDelta_.Count;
+			for(int i = 0; i < count; ++i)
+			{
+				InputActionListenerInfo<Func<Vector2, bool>> mInfo = mouseWheelListenersDelta_[i];
+				
+				if(mInfo.adding_)
+				{
+					mouseWheelListeners_.Add(new InputActionListener<Func<Vector2, bool>>(mInfo.triggerState_, mInfo.callback_, mInfo.inputGroups_));
+				}
+				else
+				{
+					for(int j = mouseWheelListeners_.Count - 1; j >= 0; --j)
+					{
+						InputActionListener<Func<Vector2, bool>> mListener = mouseWheelListeners_[j];
+						if(mListener.callback_ == mInfo.callback_)
+						{
+							bitmask = mListener.groups_ & ~mInfo.inputGroups_;
+							if(bitmask == 0)
+								mouseWheelListeners_.RemoveAt(j);
+							else
+								mListener.groups_ = bitmask;
+						}
+					}
+				}
+			}
+			mouseWheelListenersDelta_.Clear();
+		}
+		
 		private void decayKeyStates()
 		{
 			int count = awaitingCleanup_.Count;

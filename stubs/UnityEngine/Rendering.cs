@@ -110,7 +110,11 @@ namespace UnityEngine
             }
         }
 
-        public Mesh sharedMesh => mesh_;
+        public Mesh sharedMesh
+        {
+            get => mesh_;
+            set => mesh_ = value;
+        }
     }
 
     public sealed class Mesh : Object
