@@ -10,7 +10,7 @@ public class RandomMgr {
 	/// One generator for the whole process, seeded once from UnityEngine.Random when Instance is
 	/// first created.
 	/// </summary>
-	public readonly RandomGenerator gen_ = new RandomGenerator((uint)UnityEngine.Random.Range(0, 1337));
+	public readonly RandomGenerator gen_ = new RandomGenerator((uint)UnityEngine.Random.Range(1, 1337));
 
 	private RandomMgr() { }
 
