@@ -6,8 +6,8 @@ namespace Loading {
 public class LoadableUint : Loadable {
 
     /// <summary>
-    /// Held as int because the editor field works in int; the value is cast back to uint only when
-    /// handed to the callback.
+    /// Held as int because the editor field works in int; the value is cast back to uint when handed
+    /// out.
     /// </summary>
     protected int param_;
     protected System.Action<object, uint> loadCallback_;
@@ -70,8 +70,7 @@ public class LoadableUint : Loadable {
     }
 
     public override System.Object getValue() {
-        // Returns the int, not a uint.
-        return param_;
+        return (uint)param_;
     }
 
     protected override Util.JsonNode doToJson() {

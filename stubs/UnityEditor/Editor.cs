@@ -1,6 +1,8 @@
 // Stand-in for Unity's editor API (UnityEditor), the members the project calls. No user is at the
 // keyboard, so every field returns the value it was given; layout calls are counted, not drawn.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 namespace UnityEditor {
@@ -78,5 +80,44 @@ namespace UnityEditor {
 			string path;
 			return asset != null && Paths.TryGetValue(asset, out path) ? path : "";
 		}
+	}
+}
+
+namespace UnityEditor {
+	/// <summary>
+	/// A window of the editor. GetWindow gives the open window of a type, opening one if there is
+	/// none; SendEvent hands the window one GUI event, which it draws in its OnGUI.
+	/// </summary>
+	public class EditorWindow : UnityEngine.Object {
+		static readonly Dictionary<Type, EditorWindow> Open = new Dictionary<Type, EditorWindow>();
+
+		public static T GetWindow<T>() where T : EditorWindow {
+			EditorWindow window;
+			if (!Open.TryGetValue(typeof(T), out window)) {
+				window = Activator.CreateInstance<T>();
+				Open[typeof(T)] = window;
+			}
+			return (T)window;
+		}
+
+		public bool SendEvent(Event e) {
+			Event.current = e;
+			try {
+				GetType().GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(this, null);
+			}
+			catch (TargetInvocationException ex) {
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+			}
+			finally {
+				Event.current = null;
+			}
+			return true;
+		}
+	}
+
+	/// <summary>Puts a static method in the editor's menus under the given path.</summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class MenuItemAttribute : Attribute {
+		public MenuItemAttribute(string itemName) {}
 	}
 }
