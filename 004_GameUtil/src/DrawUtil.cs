@@ -101,10 +101,8 @@ namespace GameUtil {
         } else {
           List<Vector2> pts = shape.getRelativeOutlinePoints();
           sg = new VectorArt(pts, true, borderColor, borderWidth, fillColor);
+          sg.moveTo(shape.getPosition());
         }
-        // For the first child, moveTo runs after both branches, so a nested assembly's union is
-        // moved to that child's position too.
-        sg.moveTo(shape.getPosition());
         // The first child seeds the union and is freed as soon as it has been copied in; later
         // children are added and freed one at a time.
         Graphic result = new Graphic(sg);
@@ -116,8 +114,8 @@ namespace GameUtil {
           } else {
             List<Vector2> pts = shape.getRelativeOutlinePoints();
             sg = new VectorArt(pts, true, borderColor, borderWidth, fillColor);
-            // Unlike the first child, moveTo here only applies to plain shapes; a nested assembly
-            // after index 0 is added at its own union's position without being moved.
+            // moveTo only applies to plain shapes; a nested assembly's union already holds its
+            // children at their own positions.
             sg.moveTo(shape.getPosition());
           }
           result.addGraphic(sg);

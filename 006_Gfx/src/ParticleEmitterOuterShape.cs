@@ -122,9 +122,9 @@ namespace Gfx
         ++i;
       --i;
 
-      Vector2 prv = (i == 0) ? points_.Last() : points_[i - 1];
+      Vector2 prv = points_[i];
 
-      Vector2 emitPos = prv + (dirs_[i] * (goal - dists_[i]));
+      Vector2 emitPos = prv + (dirs_[(i + 1) % points_.Count] * (goal - dists_[i]));
       float ang = emitPos.GetOrientation();
 
       // rotate based on spawn
