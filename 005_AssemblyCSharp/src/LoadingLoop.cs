@@ -575,7 +575,7 @@ public class LoadingLoop : MonoBehaviour
         UiButton.Initialize();
 
         // hacks (?) for purposes of draw order consistency
-        Camera cam = camera_.GetComponent<Camera>();
+        UnityEngine.Camera cam = camera_.GetComponent<UnityEngine.Camera>();
         cam.enabled = false;
         cam.enabled = true;
 

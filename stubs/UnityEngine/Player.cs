@@ -17,6 +17,9 @@ namespace UnityEngine.StandIn
         internal static readonly List<Coroutine> coroutines_ = new List<Coroutine>();
         internal static readonly List<AsyncOperation> operations_ = new List<AsyncOperation>();
 
+        // The live game objects, for a host that shows what is on screen.
+        public static IReadOnlyList<GameObject> Objects => objects_;
+
         // Seconds per frame used by Step().
         public static float FrameTime { get; set; } = 1f / 60f;
 
