@@ -20,11 +20,11 @@ namespace Input
 				{
 					if(Event.current.type == EventType.KeyUp)
 					{
-						InputMgr.Instance.onKeyDown((int)Event.current.keyCode);
+						InputMgr.Instance.onKeyUp((int)Event.current.keyCode);
 					}
 					else
 					{
-						InputMgr.Instance.onKeyUp((int)Event.current.keyCode);
+						InputMgr.Instance.onKeyDown((int)Event.current.keyCode);
 					}
 				}
 				else if(Event.current.isMouse)
@@ -929,9 +929,13 @@ namespace Input
 						{
 							bitmask = mListener.groups_ & ~mInfo.inputGroups_;
 							if(bitmask == 0)
+							{
 								mouseWheelListeners_.RemoveAt(j);
+							}
 							else
+							{
 								mListener.groups_ = bitmask;
+							}
 						}
 					}
 				}

@@ -26,12 +26,12 @@ namespace Ragdoll
       private const float SPD_ATTENUATION_LIMIT = 250;
 
       private RagdollParticle currParticle_;
-      private CollisionPoint currParticleShape_;
-      private CollisionTree<RagdollObstacleShape> shapeObstacleTree_;
+      private CollisionPoint currParticleShape_ = new CollisionPoint( Vector2Util.ZERO );
+      private CollisionTree<RagdollObstacleShape> shapeObstacleTree_ = new CollisionTree<RagdollObstacleShape>( false );
 
-      private RagdollMagnet magnets_;
-      private RagdollObstacleAABB obstacles_;
-      private RagdollParticleObject objects_;
+      private RagdollMagnet magnets_ = new RagdollMagnet();
+      private RagdollObstacleAABB obstacles_ = new RagdollObstacleAABB();
+      private RagdollParticleObject objects_ = RagdollParticleObject.DUMMY;
 
       internal RagdollGraphicLevel graphicLvl_;
 
@@ -52,10 +52,10 @@ namespace Ragdoll
       private GraphicSceneObject tWallObj_;
       private GraphicSceneObject bWallObj_;
 
-      private Vector2[] uvs_;
-      private Color32[] colors_;
-      private Vector3[] vertices_;
-      private int[] indices_;
+      private Vector2[] uvs_ = new Vector2[0];
+      private Color32[] colors_ = new Color32[0];
+      private Vector3[] vertices_ = new Vector3[0];
+      private int[] indices_ = new int[0];
 
       internal GameObject gameObj_;
       private Mesh mesh_;

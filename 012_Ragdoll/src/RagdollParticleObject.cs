@@ -394,7 +394,7 @@ namespace Ragdoll {
                         // The particle is moved forward by the time since its slot, so particles
                         // that were emitted late in a long frame do not bunch up at the emitter.
                         float timeInExcess = currTime_ - nextEmit_;
-                        newParticle.pos_ += (newParticle.dir_ * timeInExcess);
+                        newParticle.pos_ += (newParticle.dir_ * newParticle.speed_ * timeInExcess);
 
                         nextEmit_ += emissionTime_;
                         ++particleCount_;

@@ -289,7 +289,7 @@ namespace Sound {
 			SoundId id = new SoundId(); 
 
 			if ( sound.isLoaded() && !playedSoundRecently( sound, continuousChannels_, CONTINUOUS_SND_NO_REPEAT_TIME ) ) {
-				continuousChannels_.Add( new SoundChannel( sound.getAudioClip(), sfxVolume_, loop, 0, position ) );
+				continuousChannels_.Add( new SoundChannel( sound.getAudioClip(), sfxVolume_, loop, priority, position ) );
 				continuousIds_.Add( id );
 			}
 
