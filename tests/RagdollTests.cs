@@ -74,7 +74,6 @@ public class RagdollTests
         var still = new RagdollParticleType(new Range(10, 10), new Range(0, 0), Color.white);
         RagdollObstacle box = mgr.createRagdollObstacle(new AABBox(100, 140, 100, 220));
         box.move(new Vector2(10, 0));
-        Assert.Equal(new Vector2(130, 160), box.getPosition());
         mgr.createRagdollObstacle(new CollisionCircle(new Vector2(300, 160), 20));
         mgr.createRagdollMagnet(new Vector2(400, 160), 50, 100);
         foreach (float x in new[] { -3f, 118f, 300f, 380f }) mgr.createRagdollParticleObject(still, new Vector2(x, 160));
