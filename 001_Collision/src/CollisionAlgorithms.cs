@@ -50,7 +50,7 @@ namespace Collision
 
 			// This is the axis from the vertex nearest the circle centre. It is needed because a
 			// circle has no faces of its own to contribute axes.
-			UnityEngine.Vector2 _axis = rhs.getClosestVertexAxis(lhs.pos_);
+			UnityEngine.Vector2 _axis = rhs.getClosestVertexAxis(lhs.pos_ - rhs.pos_);
 			UnityEngine.Vector2 _span = rhs.getSpan(_axis);
 
 			float _l = Math.Vector2Util.Dot(lhs.pos_, _axis);
@@ -114,7 +114,7 @@ namespace Collision
 				return false;
 			}
 
-			UnityEngine.Vector2 _axis = rhs.getClosestVertexAxis(lhs.pos_);
+			UnityEngine.Vector2 _axis = rhs.getClosestVertexAxis(lhs.pos_ - rhs.pos_);
 			UnityEngine.Vector2 _span = rhs.getSpan(_axis);
 
 			float _l = Math.Vector2Util.Dot(lhs.pos_, _axis);
@@ -397,8 +397,8 @@ namespace Collision
 			if (dot != lhs.span_.x)
 				return false;
 
-			DIST.x = rhs.pos_.x - lhs.p1_.x;
-			DIST.y = rhs.pos_.y - lhs.p1_.y;
+			DIST.x = rhs.pos_.x - lhs.p1_.x - lhs.pos_.x;
+			DIST.y = rhs.pos_.y - lhs.p1_.y - lhs.pos_.y;
 			dot = Math.Vector2Util.Dot(DIST, lhs.dir_);
 			return dot > 0 && dot < lhs.length_;
 		}

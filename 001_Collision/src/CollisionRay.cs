@@ -225,6 +225,7 @@ namespace Collision{
 			p2_.x *= ratio;
 			p2_.y *= ratio;
 			r_ *= ratio;
+			length_ *= ratio;
 			scale_ = scale;
 		}
 		public override void moveTo(Vector2 pos){

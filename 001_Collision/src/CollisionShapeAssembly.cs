@@ -111,7 +111,7 @@ namespace Collision {
 			int length = shapes_.Count;
 			for(int i = 0; i < length; ++i){
 				CollisionShape curShape = shapes_[i];
-				if(curShape.collidesWithCircle(o)) return true;
+				if(curShape.collidesWith(o)) return true;
 			}
 			return false;
 		}
@@ -143,7 +143,7 @@ namespace Collision {
 			int length = shapes_.Count;
 			for(int i = 0; i < length; ++i){
 				CollisionShape curShape = shapes_[i];
-				if(curShape.collidesWithPoint(o)) return true;
+				if(curShape.collidesWith(o)) return true;
 			}
 			return false;
 		}
@@ -166,7 +166,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithCircle(CollisionCircle o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float minOverlap = s.getOverlapWithCircle(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];

@@ -240,7 +240,7 @@ public class NavGrid
         NavGridPath path = paths_.next_;
         while (path != paths_)
         {
-            path.addGoal(layer);
+            path.addGoal(obj.layer_);
             path = path.next_;
         }
 
@@ -249,7 +249,7 @@ public class NavGrid
         for (int i = 0; i < size; i++)
         {
             listener = goalListeners_[i];
-            listener.onGoalAdded(layer);
+            listener.onGoalAdded(obj.layer_);
         }
 
         updatePaths();
@@ -644,9 +644,6 @@ public class NavGrid
             TempObstacles.Add(obstacle);
         }
 
-        // The obstacles in TempObstacles are not removed from the cells here. Clearing the list
-        // afterwards only drops the references, so the path costs stay computed with them in
-        // place.
         updatePaths();
 
         bool walled = false;
@@ -669,6 +666,7 @@ public class NavGrid
             }
         }
 
+        for (int i = 0; i < TempObstacles.Count; i++) TempObstacles[i].free();
         TempObstacles.Clear();
 
         return walled;

@@ -11,7 +11,7 @@ namespace Nav {
     public void move(Vector2 dist) {
       pos_ += dist;
       // Clamping first keeps getCell inside the grid.
-      grid_.dims_.clampPos(ref pos_);
+      grid_.clampingDims_.clampPos(ref pos_);
       cell_ = grid_.getCell(pos_);
       // Snaps to the cell centre, so repeated small moves of less than a cell can have no effect.
       pos_ = cell_.getPosition();
@@ -21,7 +21,7 @@ namespace Nav {
     /** Move this goal */
     public void moveTo(Vector2 pos) {
       pos_ = pos;
-      grid_.dims_.clampPos(ref pos_);
+      grid_.clampingDims_.clampPos(ref pos_);
       cell_ = grid_.getCell(pos_);
       pos_ = cell_.getPosition();
       grid_.dirty();
@@ -46,7 +46,7 @@ namespace Nav {
       pos_ = pos;
       precedable_ = precedable;
       grid_ = gridRef;
-      grid_.dims_.clampPos(ref pos_); 
+      grid_.clampingDims_.clampPos(ref pos_); 
       cell_ = grid_.getCell(pos_);
       pos_ = cell_.getPosition();
     }

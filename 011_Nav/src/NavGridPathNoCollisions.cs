@@ -95,10 +95,12 @@ namespace Nav {
                 Dir.x = goal_.pos_.x - pos_.x;
                 Dir.y = goal_.pos_.y - pos_.y;
 
-                // Standing on the goal advances to the next goal without spending distance; with
-                // no layers left this relies on getGoalCell for that layer.
+                // Standing on the goal advances to the next goal without spending distance.
                 if (Dir.x == 0 && Dir.y == 0) {
                     ++goalLayer_;
+                    if (goalLayer_ >= goal_.pathInfos_.Count) {
+                        return true;
+                    }
                     goal_ = grid_.getGoalCell(goalLayer_);
                     continue;
                 }
@@ -154,8 +156,7 @@ namespace Nav {
         internal override void addGoal(int goalLayer) {
             if (goalLayer_ > goalLayer) {
                 goalLayer_ = goalLayer;
-                // Unlike removeGoal, getGoalCell is called here without the layer.
-                goal_ = grid_.getGoalCell();
+                goal_ = grid_.getGoalCell(goalLayer_);
             }
         }
 
