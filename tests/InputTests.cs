@@ -6,10 +6,20 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
+[Collection("Engine")]
 public class InputTests
 {
-    // Space and the left button pressed with the mouse at (100,100) and the wheel turned, both released a frame later.
-    const string Log = "0:32:d~0:510:d~1:32:u~1:510:u.0:100:100.0:(0, 1)";
+    // InputMgr.init runs once per process, as in the player; the start path (StartTests) may already have run it.
+    static InputTests()
+    {
+        Stage.Up();
+        if (GameObject.Find("InputMgrListener") == null) InputMgr.Instance.init();
+    }
+
+    public InputTests() => InputMgr.Instance.setInputActionListenerGroup(InputGroup.DEFAULT);
+
+    // Space and the left button pressed in frame s with the mouse at (100,100) and the wheel turned, both released a frame later.
+    static string Log(int s, string moves = "") => $"{s}:32:d~{s}:510:d~{s + 1}:32:u~{s + 1}:510:u.{s}:100:100{moves}.{s}:(0, 1)";
 
     static readonly string[] Heard =
     {
@@ -32,13 +42,10 @@ public class InputTests
         return heard;
     }
 
-    [Fact] public void LiveInputIsRecorded() => Isolated.Run(typeof(InputTests), nameof(LiveInputIsRecordedBody));
-
-    static void LiveInputIsRecordedBody()
+    [Fact]
+    public void LiveKeysButtonsAndWheelReachTheActiveGroup()
     {
-        Isolated.StartScene();
         InputMgr mgr = InputMgr.Instance;
-        mgr.init(10, true);
         List<string> heard = Listen();
         UnityEngine.Input.mousePosition = new Vector3(100, 220);
         Player.SendEvent(new Event { type = EventType.KeyDown, keyCode = KeyCode.Space });
@@ -54,31 +61,14 @@ public class InputTests
         mgr.update(0.016f);
         Assert.Same(InputState.UP, mgr.getLeftMouseState());
         Assert.Equal(Heard, heard);
-        Assert.Equal(Log, mgr.exportInputLog());
     }
 
-    [Fact] public void LogIsReplayed() => Isolated.Run(typeof(InputTests), nameof(LogIsReplayedBody));
-
-    static void LogIsReplayedBody()
+    // Replaying a log inits InputMgr again, which registers its mouse handlers a second time, so the clicks come first.
+    [Fact]
+    public void ObjectsAreClickedAndHoveredThenALogIsReplayedAndRecorded()
     {
-        Isolated.StartScene();
         InputMgr mgr = InputMgr.Instance;
-        mgr.init(10, true, Log);
-        List<string> heard = Listen();
-        for (int i = 0; i < 3; i++) mgr.update(0.016f);
-        Assert.Equal(Heard, heard);
-        Assert.Equal(new Vector2(100, 100), mgr.getMousePosition());
-        Assert.Equal(Log, mgr.exportInputLog());
-    }
-
-    [Fact] public void InteractiveObjectsAreClickedAndHovered() => Isolated.Run(typeof(InputTests), nameof(InteractiveObjectsAreClickedAndHoveredBody));
-
-    static void InteractiveObjectsAreClickedAndHoveredBody()
-    {
-        Isolated.StartScene();
         SceneMgr.Instance.showViewport(ViewportType.MENU);
-        InputMgr mgr = InputMgr.Instance;
-        mgr.init();
         var calls = new List<string>();
         // The top button stops the search, so the one under it never hears the mouse.
         var top = new InteractiveObject(new CollisionCircle(new Vector2(100, 100), 10), SceneType.MENU, ZGroup.DEFAULT, 1, InputGroup.ALL_GROUPS, false,
@@ -98,5 +88,22 @@ public class InputTests
         mgr.update(0.016f);
         mgr.update(0.016f);
         Assert.Equal(new[] { "click", "down", "released", "hover", "out" }, calls);
+        mgr.removeInteractiveObject(top);
+        mgr.removeInteractiveObject(under);
+        SceneMgr.Instance.hideViewport(ViewportType.MENU);
+
+        // Nothing is kept yet, so the log holds just a pending key-up, stamped with this frame.
+        Player.SendEvent(new Event { type = EventType.KeyUp });
+        int s = int.Parse(mgr.exportInputLog().Split(':')[0]) + 1;
+        mgr.update(0.016f);
+        mgr.init(10, true, Log(s));
+        List<string> heard = Listen();
+        mgr.update(0.016f);
+        Assert.Equal(new Vector2(100, 100), mgr.getMousePosition());
+        mgr.update(0.016f);
+        mgr.update(0.016f);
+        Assert.Equal(Heard, heard);
+        // The live mouse, still at (200,105), moves the pointer back and is recorded after the replayed move.
+        Assert.Equal(Log(s, $"~{s + 1}:200:105"), mgr.exportInputLog());
     }
 }

@@ -1,16 +1,17 @@
 using System.Collections.Generic;
-using System.IO;
 using Sound;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
+[Collection("Engine")]
 public class SoundTests
 {
-    // A one-second clip named by a data file, as GameMgr's sounds are.
+    // A one-second clip named by a data file, as GameMgr's sounds are. SoundMgr's data loads first, as
+    // in the start; it sets no volumes, so both defaults are the loadables' 0.4.
     static SoundObj Hit()
     {
-        Player.ResourcesRoot = Path.Combine(System.AppContext.BaseDirectory, "Resources");
+        foreach (VoidType step in Loading.LoadableMgr.Instance.loadTypeInBackground(typeof(SoundMgr))) { }
         SoundMgr.Instance.init();
         var json = Util.Json.Parse("{\"N\":\"hit\",\"P\":\"Assets/Resources/Sound/hit.wav\"}");
         return (SoundObj)LoadableSoundObj.FromJson(json, false).getValue();
@@ -25,23 +26,22 @@ public class SoundTests
         return go.GetComponent<AudioSource>();
     }
 
-    [Fact] public void SoundEffectsPlayOnFreeChannels() => Isolated.Run(typeof(SoundTests), nameof(SoundEffectsPlayOnFreeChannelsBody));
-
-    static void SoundEffectsPlayOnFreeChannelsBody()
+    [Fact]
+    public void SoundEffectsPlayOnFreeChannels()
     {
         SoundObj hit = Hit();
         SoundMgr mgr = SoundMgr.Instance;
         mgr.playSound(hit, 5);
         AudioSource first = Channel("first");
         Assert.True(first.isPlaying);
-        Assert.Equal((0.75f, 5), (first.volume, first.priority));
+        Assert.Equal((0.4f, 5), (first.volume, first.priority));
         mgr.playSound(hit);
         Assert.Null(Channel("refused"));
         Player.Step(0.1f);
         mgr.playSound(hit);
         AudioSource second = Channel("second");
         mgr.setSfxVolume(0.5f);
-        Assert.Equal((0.5f, 0.375f, 0.375f), (mgr.getSfxVolume(), first.volume, second.volume));
+        Assert.Equal((0.5f, 0.2f, 0.2f), (mgr.getSfxVolume(), first.volume, second.volume));
         SoundId id = mgr.playInterruptableSound(hit, true, 7);
         AudioSource looping = Channel("looping");
         Assert.Equal(7, looping.priority);
@@ -57,9 +57,8 @@ public class SoundTests
         Assert.True(second);
     }
 
-    [Fact] public void MusicPlaysFadesAndStops() => Isolated.Run(typeof(SoundTests), nameof(MusicPlaysFadesAndStopsBody));
-
-    static void MusicPlaysFadesAndStopsBody()
+    [Fact]
+    public void MusicPlaysFadesAndStops()
     {
         SoundObj hit = Hit();
         SoundMgr mgr = SoundMgr.Instance;
@@ -73,16 +72,16 @@ public class SoundTests
         // Music not loaded yet waits in the queue and does not start.
         mgr.playMusic(new SoundObj("theme"));
         mgr.update(1f);
-        Assert.Equal(0.15f, music.volume, 4);
+        Assert.Equal(0.08f, music.volume, 4);
         mgr.update(10f);
-        Assert.Equal(0.75f, music.volume);
+        Assert.Equal(0.4f, music.volume);
         mgr.setMusicVolume(0.5f);
-        Assert.Equal((0.5f, 0.375f), (mgr.getMusicVolume(), music.volume));
+        Assert.Equal((0.5f, 0.2f), (mgr.getMusicVolume(), music.volume));
         Player.Step(2.5f);
         Assert.Equal(0.5f, mgr.getMusicPosition(id), 4);
         mgr.stopMusic(id);
         mgr.update(0.25f);
-        Assert.Equal(0.1875f, music.volume, 4);
+        Assert.Equal(0.1f, music.volume, 4);
         Assert.Equal(new[] { MusicEventType.STARTED }, events);
         mgr.update(0.25f);
         Assert.False(music);
