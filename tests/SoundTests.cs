@@ -86,9 +86,10 @@ public class SoundTests
         mgr.update(0.25f);
         Assert.False(music);
         Assert.Equal(0f, mgr.getMusicPosition(id));
-        mgr.playMusic(hit, false, 0f, false);
+        SoundId ended = mgr.playMusic(hit, false, 0f, false);
         Player.Step(1f);
         mgr.update(0.1f);
         Assert.Equal(new[] { MusicEventType.STARTED, MusicEventType.STOPPED, MusicEventType.STARTED, MusicEventType.ENDED }, events);
+        Assert.Equal(0f, mgr.getMusicPosition(ended));
     }
 }

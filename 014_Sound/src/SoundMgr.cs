@@ -187,6 +187,7 @@ namespace Sound {
 					} else {
 						// A channel that stopped on its own (non-looping and finished) is freed
 						// and reported as ENDED, not STOPPED.
+						ListUtil.RemoveAtWithLastSwap( musicIds_, itr );
 						ListUtil.RemoveAtWithLastSwap( musicChannels_, itr );
 						snd.free();
 						--tempSize;
