@@ -543,5 +543,14 @@ namespace UnityEngine
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
+
+        // Directory for data kept across runs (created when read, as Unity's exists); settable by
+        // the host or a test.
+        static string persistentDataPath_ = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "UnityPlayer");
+        public static string persistentDataPath
+        {
+            get { System.IO.Directory.CreateDirectory(persistentDataPath_); return persistentDataPath_; }
+            set { persistentDataPath_ = value; }
+        }
     }
 }

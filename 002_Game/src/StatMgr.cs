@@ -1,0 +1,9 @@
+namespace Game
+{
+    public class StatMgr
+    {
+        public void update(float elapsedTime)
+        {
+        }
+    }
+}

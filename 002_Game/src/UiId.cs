@@ -1,0 +1,9 @@
+namespace Game
+{
+    /// <summary>
+    /// Names an info view shown by UiMgr, for clearInfo.
+    /// </summary>
+    public class UiId
+    {
+    }
+}
