@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Game;
-using Glitch;
-using Loading;
-using Math;
-using Scene;
 using UnityEngine;
 using UnityEngine.Analytics;
+using UnityEngine.StandIn;
 using Util;
 using Xunit;
 
@@ -17,21 +14,16 @@ public class GameTests
 {
     static readonly GameMgr Mgr = GameMgr.Instance;
 
-    // Once per run: the engine, the scenes and the data files, with player stats in a fresh folder.
     static GameTests()
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "GameTests" + Guid.NewGuid());
-        Engine.Instance.init(new EngineConstants(new AABBox(480f, 320f), EngineInputMode.MOUSE, 60));
-        SceneMgr.Instance.init();
-        LoadableMgr.Instance.init(false);
+        Started.Run();
     }
 
     static MapData Map(int id, MapType type) => WorldMap.Instance.getMaps().Find(m => m.getId() == id && m.getMapType() == type);
 
     static void Start(int id, MapType type) => Mgr.startNewGame(Map(id, type), () => {});
 
-    // A text line in a scene is a clone of the text built for it.
-    static bool Shown(string firstWord) => GameObject.Find("Text_" + firstWord + "(Clone)") != null;
+    static bool Shown(string text) => Player.Objects.Any(go => go.activeSelf && go.GetComponent<TextMesh>()?.text == text);
 
     static JsonNode SavedMap(int id, MapType type) =>
         Json.Parse(File.ReadAllText(Path.Combine(Application.persistentDataPath, "PlayerStats.txt")))["Maps"].Children
@@ -50,7 +42,7 @@ public class GameTests
         int ends = 0;
         Mgr.getGame().addEventListener(GameEventType.GAME_END.flag_, e => ends++);
         Kill(10, CreatureSubType.MINION);
-        Mgr.update(.1f);   // spawning started with the match and has nothing to spawn: a win
+        UnityPlayer.Click("Start");   // spawning has nothing to spawn: a win
 
         PlayerMapStats stats = PlayerStats.Instance.getMapStats(0, MapType.NORMAL);
         Assert.Equal(625, stats.getScore());   // 500 x 1.25, between the 500 and 1000 thresholds
@@ -58,6 +50,8 @@ public class GameTests
         Assert.True(stats.hasShieldTrophy());
         Assert.True(stats.hasWon());
         Assert.True(Shown("Slowing"));   // map 0's first win unlocks group 1's tower
+        UnityPlayer.Click("Slowing");
+        Assert.True(Shown("Victory") && Shown("SCORE  625") && !Shown("Slowing"));
         Assert.Equal("625", (string)SavedMap(0, MapType.NORMAL)["Score"]);
         Assert.Equal("True", (string)SavedMap(0, MapType.NORMAL)["Won"]);
         var sent = Analytics.sentEvents.Skip(Analytics.sentEvents.Count - 2).ToList();
@@ -89,15 +83,40 @@ public class GameTests
     {
         Start(0, MapType.SURVIVAL);
         Kill(1, CreatureSubType.BOSS);
-        Mgr.update(.1f);
+        UnityPlayer.Click("Start");
 
         PlayerMapStats stats = PlayerStats.Instance.getMapStats(0, MapType.SURVIVAL);
         Assert.Equal(1250, stats.getScore());
         Assert.Equal(0, stats.getTrophyCount());
         Assert.False(stats.hasWon());
-        Assert.True(Shown("Survival"));
+        Assert.True(Shown("Survival") && Shown("SCORE  1250"));
         Assert.Equal("1250", (string)SavedMap(0, MapType.SURVIVAL)["Score"]);
         Assert.Equal("survival_1_completed", Analytics.sentEvents.Last().Key);
+    }
+
+    [Fact]
+    public void MenuPlaysThePickedMapPausesItAndComesBackAfterTheEnd()
+    {
+        if (Mgr.getGame() != null) Mgr.endGame();
+        Assert.True(UnityPlayer.Click("Survival 1"));
+        Assert.False(Shown("Survival 1"));
+        Assert.Equal(MapType.SURVIVAL, Mgr.getGameStats().getMapType());
+        int ticks = 0;
+        Mgr.getGame().addEventListener(GameEventType.TIME.flag_, e => ticks++);
+
+        UnityPlayer.Click("Pause");
+        Assert.Equal(ActionState.PAUSED, Mgr.getGame().getState());
+        int pausedTicks = ticks;
+        for (int i = 0; i < 10; i++) Player.Step();
+        Assert.Equal(pausedTicks, ticks);
+        UnityPlayer.Click("Pause");
+        Assert.True(Mgr.isStarted() && ticks > pausedTicks);
+
+        UnityPlayer.Click("Start");
+        Assert.True(Shown("Survival") && Shown("SCORE  0"));
+        for (int i = 0; i < 120; i++) Player.Step();
+        Assert.Null(Mgr.getGame());
+        Assert.True(Shown("Survival 1") && Shown("Normal 1") && !Shown("SCORE  0"));
     }
 
     [Fact]

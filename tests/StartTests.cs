@@ -7,14 +7,13 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
-// The start as the player runs it, once per run: the host's start scene, then a few hundred frames.
+// The start as the player runs it.
 [Collection("Engine")]
 public class StartTests
 {
     static StartTests()
     {
-        UnityPlayer.BuildStartScene();
-        for (int i = 0; i < 300; i++) Player.Step();
+        Started.Run();
     }
 
     // Live texts by what they show.

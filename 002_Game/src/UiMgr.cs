@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Collision;
 using Gfx;
-using Input;
 using Limbo;
 using Math;
 using Scene;
@@ -11,37 +9,35 @@ using Scene;
 namespace Game
 {
     /// <summary>
-    /// The match's interface: escape signals a pause, and the info views (results, unlocked tower)
-    /// are text lines down the middle of the overlay.
+    /// The match's interface: a button that starts the waves, a pause button, and the info views
+    /// (results, unlocked tower) as text lines down the middle of the overlay.
     /// </summary>
     public class UiMgr
     {
         private static readonly int FONT_SIZE = 10;
-        private static readonly float LINE_SPACING = 1.5f;
+        private static readonly float LINE_HEIGHT = 20f;
+        private static readonly float BUTTON_MARGIN = 20f;
 
         private Game game_;
-        private Action signalPause_;
+        private UiButton startBtn_;
+        private UiButton pauseBtn_;
         private List<TextSceneObject> infoLines_ = new List<TextSceneObject>();
-        private InteractiveObject infoButton_;
+        private UiButton infoBtn_;
 
         public UiMgr(Game game, GameMap map, TowerMgr towerMgr, SpawningMgr spawningMgr, LimboMgr limboMgr, Action signalPause)
         {
             game_ = game;
-            signalPause_ = signalPause;
-            // Nothing holds the waves back, so spawning starts with the match.
-            game.addEventListener(GameEventType.GAME_START.flag_, onGameStart);
-            InputMgr.Instance.addInputActionListener(InputAction.ESCAPE, InputState.PRESSED, InputGroup.ALL_GROUPS, onEscape);
+            AABBox bounds = Game.GetInfoDisplayBounds();
+            SceneMgr.Instance.showViewport(ViewportType.OVERLAY);
+            startBtn_ = new UiButton("Start", SceneType.OVERLAY, new Vector2(bounds.center_.x, bounds.b_ - BUTTON_MARGIN), onStartClick);
+            pauseBtn_ = new UiButton("Pause", SceneType.OVERLAY, bounds.topRight_ + new Vector2(-BUTTON_MARGIN, BUTTON_MARGIN), signalPause);
         }
 
-        private void onGameStart(GameEvent e)
+        private void onStartClick()
         {
+            startBtn_.free();
+            startBtn_ = null;
             game_.broadcastEvent(new GameEvent(GameEventType.START_SPAWNING));
-        }
-
-        private bool onEscape(InputAction action, InputState state)
-        {
-            signalPause_();
-            return true;
         }
 
         public void update(float elapsedTime)
@@ -74,29 +70,28 @@ namespace Game
         }
 
         /// <summary>
-        /// Clicking the tower's name calls onClick.
+        /// The tower's name is a button calling onClick.
         /// </summary>
         public void displayUnlockedTowerInfo(TowerType towerType, Action onClick)
         {
             clearInfo(null);
             addInfoLine("Unlocked");
-            TextSceneObject line = addInfoLine(towerType.displayName_);
-            AABBox box = new AABBox(line.getTextCenterPos(), new Vector2(line.width_, line.height_) * .5f);
-            infoButton_ = new InteractiveObject(new CollisionPoly(box), SceneType.OVERLAY, ZGroup.OVERLAY, 0, InputGroup.ALL_GROUPS, false, onClick);
-            InputMgr.Instance.addInteractiveObject(infoButton_);
+            infoBtn_ = new UiButton(towerType.displayName_, SceneType.OVERLAY, getInfoLinePos(), onClick);
         }
 
-        private TextSceneObject addInfoLine(string text)
+        private Vector2 getInfoLinePos()
         {
             AABBox bounds = Game.GetInfoDisplayBounds();
+            return new Vector2(bounds.center_.x, bounds.t_ + (infoLines_.Count + 1) * LINE_HEIGHT);
+        }
+
+        private void addInfoLine(string text)
+        {
             Text txt = new Text(text, FontMgr.DROID, FONT_SIZE, Color.white, TextAlignment.Center);
-            Vector2 pos = new Vector2(bounds.center_.x, bounds.t_ + (infoLines_.Count + 1) * txt.height_ * LINE_SPACING);
-            TextSceneObject line = new TextSceneObject(txt, SceneType.OVERLAY, pos, ZGroup.OVERLAY);
+            TextSceneObject line = new TextSceneObject(txt, SceneType.OVERLAY, getInfoLinePos(), ZGroup.OVERLAY);
             txt.free();
-            SceneMgr.Instance.showViewport(ViewportType.OVERLAY);
             SceneMgr.Instance.addSceneObject(line);
             infoLines_.Add(line);
-            return line;
         }
 
         /// <summary>
@@ -110,17 +105,21 @@ namespace Game
                 line.free();
             }
             infoLines_.Clear();
-            if (infoButton_ != null)
+            if (infoBtn_ != null)
             {
-                InputMgr.Instance.removeInteractiveObject(infoButton_);
-                infoButton_ = null;
+                infoBtn_.free();
+                infoBtn_ = null;
             }
         }
 
         public void free()
         {
             clearInfo(null);
-            InputMgr.Instance.removeInputActionListener(InputAction.ESCAPE, InputState.PRESSED, InputGroup.ALL_GROUPS, onEscape);
+            if (startBtn_ != null)
+            {
+                startBtn_.free();
+            }
+            pauseBtn_.free();
         }
     }
 }

@@ -1,8 +1,11 @@
 // Stand-in for the Unity player (Unity is not available here): builds the start scene's objects
 // with the fields the scene sets, then runs frames with a fixed time step and prints what is on
-// screen once a second, until the engine has run for a few seconds.
+// screen once a second, until the engine has run for a few seconds. Then, as a player would, it
+// clicks a map on the menu (the button text given as the argument, "Normal 1" by default) and
+// the match's Start button, and runs until the match has ended and the menu is back.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -14,20 +17,53 @@ public static class UnityPlayer
     const float EngineSeconds = 3f;
     const int MaxFrames = 60 * 60;
 
-    public static int Main()
+    public static int Main(string[] args)
     {
+        string map = args.Length > 0 ? args[0] : "Normal 1";
         LoadingLoop loop = BuildStartScene();
         Player.SceneLoaded += name => Console.WriteLine("scene " + name + " loaded");
         int engineFrames = 0;
         while (engineFrames * Player.FrameTime < EngineSeconds && Player.FrameCount < MaxFrames)
         {
-            Player.Step();
+            Step(loop);
             if (EngineState() != null) engineFrames++;
-            if (Player.FrameCount % 60 == 0) Console.WriteLine(OnScreen(loop));
         }
-        if (engineFrames > 0) return 0;
-        Console.WriteLine("The engine did not start.");
-        return 1;
+        if (engineFrames == 0)
+        {
+            Console.WriteLine("The engine did not start.");
+            return 1;
+        }
+        if (!Click(map, loop) || !Click("Start", loop))
+        {
+            Console.WriteLine("No button \"" + map + "\" to click.");
+            return 1;
+        }
+        while (Game.GameMgr.Instance.getGame() != null && Player.FrameCount < MaxFrames) Step(loop);
+        Console.WriteLine(OnScreen(loop));
+        return Game.GameMgr.Instance.getGame() == null ? 0 : 1;
+    }
+
+    static void Step(LoadingLoop loop)
+    {
+        Player.Step();
+        if (loop != null && Player.FrameCount % 60 == 0) Console.WriteLine(OnScreen(loop));
+    }
+
+    // Clicks the live text showing label: the mouse goes to its centre (the 480x320 screen shows
+    // the engine's 480x320 area one to one, y down from the top) and the left button goes down
+    // and up, a frame each.
+    public static bool Click(string label, LoadingLoop loop = null)
+    {
+        GameObject shown = Player.Objects.FirstOrDefault(go => go.activeSelf && go.GetComponent<TextMesh>() != null && go.GetComponent<TextMesh>().text == label);
+        if (shown == null) return false;
+        Console.WriteLine("click \"" + label + "\"");
+        Vector3 centre = shown.GetComponent<Renderer>().bounds.center;
+        UnityEngine.Input.mousePosition = new Vector3(centre.x, Screen.height - centre.y, 0);
+        Player.SendEvent(new Event { type = EventType.MouseDown, button = 0 });
+        Step(loop);
+        Player.SendEvent(new Event { type = EventType.MouseUp, button = 0 });
+        Step(loop);
+        return true;
     }
 
     // The start scene: LoadingLoop with the scene names, splash prefab (a renderer), message-log
