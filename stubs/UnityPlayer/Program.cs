@@ -35,7 +35,7 @@ public static class UnityPlayer
         }
         if (!Click(map, loop) || !Click("Start", loop))
         {
-            Console.WriteLine("No button \"" + map + "\" to click.");
+            Console.WriteLine("A button to click is missing.");
             return 1;
         }
         while (Game.GameMgr.Instance.getGame() != null && Player.FrameCount < MaxFrames) Step(loop);
