@@ -22,8 +22,8 @@ namespace Game
     /// </summary>
     public class Description
     {
-        private DescriptionType type_;
-        private string text_;
+        public readonly DescriptionType type_;
+        public readonly string text_;
 
         public Description(DescriptionType type, string text)
         {
