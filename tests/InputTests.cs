@@ -9,14 +9,12 @@ using Xunit;
 [Collection("Engine")]
 public class InputTests
 {
-    // InputMgr.init runs once per process, as in the player; the start path (StartTests) may already have run it.
-    static InputTests()
+    // InputMgr.init runs once per process, on the start path, as in the player.
+    public InputTests()
     {
         Stage.Up();
-        if (GameObject.Find("InputMgrListener") == null) InputMgr.Instance.init();
+        InputMgr.Instance.setInputActionListenerGroup(InputGroup.DEFAULT);
     }
-
-    public InputTests() => InputMgr.Instance.setInputActionListenerGroup(InputGroup.DEFAULT);
 
     // Space and the left button pressed in frame s with the mouse at (100,100) and the wheel turned, both released a frame later.
     static string Log(int s, string moves = "") => $"{s}:32:d~{s}:510:d~{s + 1}:32:u~{s + 1}:510:u.{s}:100:100{moves}.{s}:(0, 1)";
@@ -63,9 +61,8 @@ public class InputTests
         Assert.Equal(Heard, heard);
     }
 
-    // Replaying a log inits InputMgr again, which registers its mouse handlers a second time, so the clicks come first.
     [Fact]
-    public void ObjectsAreClickedAndHoveredThenALogIsReplayedAndRecorded()
+    public void ObjectsAreClickedAndHovered()
     {
         InputMgr mgr = InputMgr.Instance;
         SceneMgr.Instance.showViewport(ViewportType.MENU);
@@ -91,19 +88,32 @@ public class InputTests
         mgr.removeInteractiveObject(top);
         mgr.removeInteractiveObject(under);
         SceneMgr.Instance.hideViewport(ViewportType.MENU);
+    }
 
-        // Nothing is kept yet, so the log holds just a pending key-up, stamped with this frame.
-        Player.SendEvent(new Event { type = EventType.KeyUp });
-        int s = int.Parse(mgr.exportInputLog().Split(':')[0]) + 1;
-        mgr.update(0.016f);
-        mgr.init(10, true, Log(s));
-        List<string> heard = Listen();
-        mgr.update(0.016f);
-        Assert.Equal(new Vector2(100, 100), mgr.getMousePosition());
-        mgr.update(0.016f);
-        mgr.update(0.016f);
-        Assert.Equal(Heard, heard);
-        // The live mouse, still at (200,105), moves the pointer back and is recorded after the replayed move.
-        Assert.Equal(Log(s, $"~{s + 1}:200:105"), mgr.exportInputLog());
+    // Replaying a log inits InputMgr again, which registers its mouse handlers a second time, so it runs after every other test.
+    [Collection("Replay")]
+    public class Replay
+    {
+        [Fact]
+        public void LogIsReplayedAndRecorded()
+        {
+            Stage.Up();
+            InputMgr mgr = InputMgr.Instance;
+            mgr.setInputActionListenerGroup(InputGroup.DEFAULT);
+            UnityEngine.Input.mousePosition = new Vector3(200, 215);
+            // Nothing is kept yet, so the log holds just a pending key-up, stamped with this frame.
+            Player.SendEvent(new Event { type = EventType.KeyUp });
+            int s = int.Parse(mgr.exportInputLog().Split(':')[0]) + 1;
+            mgr.update(0.016f);
+            mgr.init(10, true, Log(s));
+            List<string> heard = Listen();
+            mgr.update(0.016f);
+            Assert.Equal(new Vector2(100, 100), mgr.getMousePosition());
+            mgr.update(0.016f);
+            mgr.update(0.016f);
+            Assert.Equal(Heard, heard);
+            // The live mouse, at (200,105), moves the pointer back and is recorded after the replayed move.
+            Assert.Equal(Log(s, $"~{s + 1}:200:105"), mgr.exportInputLog());
+        }
     }
 }

@@ -10,14 +10,8 @@ using Xunit;
 // settings would), the engine initialised at 480x320 and SceneMgr built, once per run.
 static class Stage
 {
-    static Stage()
-    {
-        string[] layers = { "MAIN", "MENU", "OVERLAY", "WINDOWS", "COMBAT", "WORLD_MAP", "WORLD_MAP_HUD", "COVER" };
-        for (int i = 0; i < layers.Length; i++) UnityEngine.StandIn.Player.LayerNames[8 + i] = layers[i];
-        EditorUtilWrapper.IN_GAME_MODE = true;
-        Engine.Instance.init(new EngineConstants(new AABBox(480f, 320f), EngineInputMode.MOUSE, 60));
-        SceneMgr.Instance.init();
-    }
+    // The engine, scenes and managers as the start path leaves them, once per run.
+    static Stage() => Started.Run();
 
     public static void Up() { }
 }
