@@ -40,7 +40,6 @@ namespace Game
 
         public void free()
         {
-            SceneMgr.Instance.removeSceneObject(label_);
             label_.free();
             InputMgr.Instance.removeInteractiveObject(clickZone_);
         }

@@ -101,7 +101,6 @@ namespace Game
         {
             foreach (TextSceneObject line in infoLines_)
             {
-                SceneMgr.Instance.removeSceneObject(line);
                 line.free();
             }
             infoLines_.Clear();

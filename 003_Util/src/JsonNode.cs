@@ -58,10 +58,6 @@ namespace Util {
 			return ReferenceEquals(this, obj);
 		}
 
-		public override int GetHashCode() {
-			return base.GetHashCode();
-		}
-
 		public override string ToString() {
 			StringBuilder sb = new StringBuilder();
 			write(sb);

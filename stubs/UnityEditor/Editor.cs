@@ -1,5 +1,5 @@
 // Stand-in for Unity's editor API (UnityEditor), the members the project calls. No user is at the
-// keyboard, so every field returns the value it was given; layout calls are counted, not drawn.
+// keyboard, so every field returns the value it was given; controls are counted, not drawn.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -22,8 +22,6 @@ namespace UnityEditor {
 	}
 
 	public static class EditorGUILayout {
-		/// <summary>Open horizontal groups; a host can check that begin and end pair up.</summary>
-		public static int horizontalDepth;
 		/// <summary>Number of controls drawn since start.</summary>
 		public static int controlsDrawn;
 
@@ -32,8 +30,8 @@ namespace UnityEditor {
 			return value;
 		}
 
-		public static void BeginHorizontal() { horizontalDepth++; }
-		public static void EndHorizontal() { horizontalDepth--; }
+		public static void BeginHorizontal() {}
+		public static void EndHorizontal() {}
 		public static void PrefixLabel(string label) { Draw(label); }
 		public static void LabelField(GUIContent label, params GUILayoutOption[] options) { Draw(label); }
 		public static float FloatField(float value, params GUILayoutOption[] options) { return Draw(value); }

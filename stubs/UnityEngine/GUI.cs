@@ -71,11 +71,9 @@ namespace UnityEngine
         public GUIContent(string text, string tooltip)
         {
             this.text = text;
-            this.tooltip = tooltip;
         }
 
         internal string text { get; }
-        internal string tooltip { get; }
     }
 
     public enum FontStyle

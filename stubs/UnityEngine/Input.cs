@@ -31,14 +31,11 @@ namespace UnityEngine
         ScrollWheel = 6,
     }
 
-    // Unity's numbers: the project also binds keys by number (InputMgr: 8, 9, 13, 27, 96, 127,
-    // 271, 303-306), and sizes its key tables from the largest value, which is 509 in Unity.
+    // Unity's numbers for the keys the project names; it also binds keys by number alone
+    // (InputMgr: 8, 9, 13, 27, 96, 127, 271, 303-306), and sizes its key tables from the largest
+    // value, which is 509 in Unity.
     public enum KeyCode
     {
-        Backspace = 8,
-        Tab = 9,
-        Return = 13,
-        Escape = 27,
         Space = 32,
         Alpha0 = 48,
         Alpha1 = 49,
@@ -50,7 +47,6 @@ namespace UnityEngine
         Alpha7 = 55,
         Alpha8 = 56,
         Alpha9 = 57,
-        BackQuote = 96,
         A = 97,
         B = 98,
         C = 99,
@@ -77,16 +73,10 @@ namespace UnityEngine
         X = 120,
         Y = 121,
         Z = 122,
-        Delete = 127,
-        KeypadEnter = 271,
         UpArrow = 273,
         DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
-        RightShift = 303,
-        LeftShift = 304,
-        RightControl = 305,
-        LeftControl = 306,
         Joystick8Button19 = 509,
     }
 }

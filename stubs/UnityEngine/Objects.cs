@@ -28,7 +28,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => ReferenceEquals(this, other);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         // Takes effect at once: the object compares equal to null from here on.
         public static void Destroy(Object obj)

@@ -94,22 +94,6 @@ namespace UnityEngine.StandIn
             }
         }
 
-        // Destroys every object and clears the clocks, coroutines, pending operations and loaded
-        // assets (for tests that need a fresh start).
-        public static void Reset()
-        {
-            foreach (GameObject go in objects_.ToArray()) go.DestroyNow();
-            objects_.Clear();
-            behaviours_.Clear();
-            coroutines_.Clear();
-            operations_.Clear();
-            FrameCount = 0;
-            Time.deltaTime = 0f;
-            AudioSettings.dspTime = 0;
-            Event.current = null;
-            Resources.cache_.Clear();
-        }
-
         internal static void OnSceneLoaded(string sceneName) => SceneLoaded?.Invoke(sceneName);
     }
 }

@@ -16,7 +16,7 @@ namespace UnityEngine
         static readonly string[] TextExtensions = { ".txt", ".json", ".xml", ".bytes", ".csv", ".html", ".htm", ".yaml", ".fnt" };
         static readonly string[] AudioExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 
-        internal static readonly Dictionary<(Type, string), Object> cache_ = new Dictionary<(Type, string), Object>();
+        static readonly Dictionary<(Type, string), Object> cache_ = new Dictionary<(Type, string), Object>();
 
         public static T Load<T>(string path) where T : Object
         {
