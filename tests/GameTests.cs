@@ -72,7 +72,7 @@ public class GameTests
         Mgr.getGame().gameOver(false);
         Mgr.update(.1f);
 
-        Assert.True(Shown("Defeat"));
+        Assert.True(Shown("Defeat") && !Shown("Start"));
         Assert.False(PlayerStats.Instance.getMapStats(1, MapType.NORMAL).hasWon());
         Assert.Equal("1", (string)SavedMap(1, MapType.NORMAL)["Losses"]);
         Assert.Equal("0", (string)SavedMap(1, MapType.NORMAL)["Score"]);
@@ -136,7 +136,6 @@ public class GameTests
         Mgr.endGame();
         Assert.Null(Mgr.getGame());
         Assert.False(Mgr.isStarted());
-        Assert.Throws<NullReferenceException>(() => Mgr.update(.1f));
     }
 
     [Fact]
@@ -173,9 +172,9 @@ public class GameTests
     }
 
     [Theory]
-    [InlineData(0u, 1.25f, "x 2")]
-    [InlineData(1u, 1.15f, "x 1.5")]
-    [InlineData(4u, 1.05f, "x 1.25")]
+    [InlineData(0u, 1.25f, "x 1.25")]
+    [InlineData(1u, 1.15f, "x 1.15")]
+    [InlineData(4u, 1.05f, "x 1.05")]
     [InlineData(5u, 1f, "x 1")]
     public void ShieldLossesSetTheMultipliers(uint shieldsLost, float scoreMult, string shown)
     {
@@ -199,10 +198,10 @@ public class GameTests
         Assert.Equal(1.19f, stats.getTimeMultiplier());
         Assert.Equal("2:05", stats.getPlayTimeString());
         Assert.Equal(Mathf.FloorToInt(1250 * 1.199f * 1.25f), stats.getScore());
-        Assert.Equal(new[] { "0", "250", "1000", "x 1", "x 2", stats.getScore().ToString() },
+        Assert.Equal(new[] { "0", "250", "1000", "x 1.19", "x 1.25", stats.getScore().ToString() },
             stats.getDescriptions().Select(d => d.text_));
 
-        stats.addTimeSkipped(100f);
-        Assert.Equal("x 2", stats.getDescriptions().Single(d => d.type_ == DescriptionType.TIME_MULTIPLIER).text_);
+        stats.addTimeSkipped(30.6f);
+        Assert.Equal("x 1.5", stats.getDescriptions().Single(d => d.type_ == DescriptionType.TIME_MULTIPLIER).text_);
     }
 }

@@ -308,25 +308,8 @@ namespace Game
             gameStats.Add(new Description(DescriptionType.LEADERS_STOPPED, (leadersKilled_ * LEADER_SCORE).ToString()));
             gameStats.Add(new Description(DescriptionType.BOSSES_STOPPED, (bossesKilled_ * BOSS_SCORE).ToString()));
 
-            // Integer division gives only whole multipliers, so under 100 seconds skipped shows "x
-            // 1".
-            gameStats.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + (float)((100 + (int)timeSkipped_)/100)));
-            float shieldMultiplier = 1f;
-            // These displayed shield multipliers are separate values from the ones used in the
-            // score.
-            if (shieldsLost_ == 0)
-            {
-                shieldMultiplier = 2f;
-            }
-            else if (shieldsLost_ == 1)
-            {
-                shieldMultiplier = 1.5f;
-            }
-            else if (shieldsLost_ < 5)
-            {
-                shieldMultiplier = 1.25f;
-            }
-            gameStats.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + (shieldMultiplier)));
+            gameStats.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + getTimeMultiplier()));
+            gameStats.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + getShieldMultiplier()));
 
             int score = getScore();
             gameStats.Add(new Description(DescriptionType.SCORE, score.ToString()));

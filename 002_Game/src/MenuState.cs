@@ -1,8 +1,10 @@
 using System.Collections.Generic;
 using Glitch;
+using Gfx;
 using Input;
 using Math;
 using Scene;
+using Sound;
 using UnityEngine;
 using Util;
 
@@ -81,6 +83,8 @@ namespace Game
         {
             TransitionMgr.Instance.update(elapsedTime);
             InputMgr.Instance.update(elapsedTime);
+            GraphicMgr.Instance.update(elapsedTime);
+            SoundMgr.Instance.update(elapsedTime);
             if (GameMgr.Instance.getGame() != null)
             {
                 GameMgr.Instance.update(elapsedTime);

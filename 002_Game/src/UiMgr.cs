@@ -95,10 +95,16 @@ namespace Game
         }
 
         /// <summary>
-        /// Removes the info view shown, whichever it is.
+        /// Removes the info view shown, whichever it is, and the Start button: an info view is
+        /// shown only once the match has ended.
         /// </summary>
         public void clearInfo(UiId id)
         {
+            if (startBtn_ != null)
+            {
+                startBtn_.free();
+                startBtn_ = null;
+            }
             foreach (TextSceneObject line in infoLines_)
             {
                 line.free();
@@ -114,10 +120,6 @@ namespace Game
         public void free()
         {
             clearInfo(null);
-            if (startBtn_ != null)
-            {
-                startBtn_.free();
-            }
             pauseBtn_.free();
         }
     }
