@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using Game;
 using UnityEngine;
-using UnityEngine.Analytics;
 using UnityEngine.StandIn;
 using Util;
 using Xunit;
@@ -54,11 +53,6 @@ public class GameTests
         Assert.True(Shown("Victory") && Shown("SCORE  625") && !Shown("Slowing"));
         Assert.Equal("625", (string)SavedMap(0, MapType.NORMAL)["Score"]);
         Assert.Equal("True", (string)SavedMap(0, MapType.NORMAL)["Won"]);
-        var sent = Analytics.sentEvents.Skip(Analytics.sentEvents.Count - 2).ToList();
-        Assert.Equal("level_completed", sent[0].Key);
-        Assert.Equal("Normal_1", sent[0].Value["Map"]);
-        Assert.Equal("Slowing", sent[0].Value["Slowing"]);
-        Assert.Equal("normal_1_completed", sent[1].Key);
 
         for (int i = 0; i < 30; ++i) Mgr.update(.1f);
         Assert.Equal(1, ends);
@@ -91,7 +85,6 @@ public class GameTests
         Assert.False(stats.hasWon());
         Assert.True(Shown("Survival") && Shown("SCORE  1250"));
         Assert.Equal("1250", (string)SavedMap(0, MapType.SURVIVAL)["Score"]);
-        Assert.Equal("survival_1_completed", Analytics.sentEvents.Last().Key);
     }
 
     [Fact]

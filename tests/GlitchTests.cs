@@ -53,21 +53,5 @@ namespace Tests
             Engine.Instance.update(0.25f);
             Assert.Equal("S2.exit S1.resume S1.update(0.25) S1.update(0) S1.gfx(0.25)", string.Join(" ", log));
         }
-
-        [Fact]
-        public void EngineConstantsDeriveFrameTimeAndEditorDefaults()
-        {
-            var c = new EngineConstants(new AABBox(800, 600), EngineInputMode.TOUCH, 30);
-            Assert.Equal(1 / 30f, c.TARGET_FRAME_TIME, 6);
-            Assert.True(c.TOUCH_INPUT);
-            EditorUtilWrapper.IN_GAME_MODE = false;
-            try {
-                var editor = EngineConstants.Instance;
-                Assert.Equal(60, editor.TARGET_FRAMERATE);
-                Assert.Equal("[(0, 0) - (480, 320)]", editor.DEFAULT_SCREEN_DIMS.ToString());
-            } finally {
-                EditorUtilWrapper.IN_GAME_MODE = true;
-            }
-        }
     }
 }

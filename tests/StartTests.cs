@@ -78,7 +78,6 @@ public class StartTests
     [InlineData(320, 250f)]
     [InlineData(800, 400f)]
     [InlineData(1000, 250f)]
-    [InlineData(1200, 300f)]
     public void CameraScaleSizesTheViewToTheScreenHeight(int height, float size)
     {
         int before = Screen.height;

@@ -6,7 +6,7 @@ using Util;
 namespace Game
 {
     /// <summary>
-    /// The player's progress across runs: energy, a record per map and the creature kinds seen.
+    /// The player's progress across runs: energy and a record per map.
     /// Instance reads what the last save() wrote to the persistent data folder.
     /// </summary>
     public class PlayerStats
@@ -17,7 +17,6 @@ namespace Game
 
         private uint energy_;
         private List<PlayerMapStats> mapStats_ = new List<PlayerMapStats>();
-        private List<string> seenCreatures_ = new List<string>();
 
         private static string GetPath()
         {
@@ -35,10 +34,6 @@ namespace Game
                 foreach (JsonNode mapData in data["Maps"].Children)
                 {
                     stats.mapStats_.Add(new PlayerMapStats(mapData));
-                }
-                foreach (JsonNode creature in data["Seen"].Children)
-                {
-                    stats.seenCreatures_.Add(creature);
                 }
             }
             return stats;
@@ -73,14 +68,6 @@ namespace Game
             return energy_;
         }
 
-        public void addSeenCreature(CreatureType type)
-        {
-            if (!seenCreatures_.Contains(type.name_))
-            {
-                seenCreatures_.Add(type.name_);
-            }
-        }
-
         public void save()
         {
             JsonNode data = Json.Create();
@@ -91,12 +78,6 @@ namespace Game
                 maps.Add(stats.toJson());
             }
             data["Maps"] = maps;
-            JsonNode seen = new JsonArray();
-            foreach (string creature in seenCreatures_)
-            {
-                seen.Add(creature);
-            }
-            data["Seen"] = seen;
             File.WriteAllText(GetPath(), data.ToString());
         }
     }

@@ -13,7 +13,6 @@ namespace Game
         /// Creatures spawned and still on the map.
         /// </summary>
         private List<CreatureType> creatures_ = new List<CreatureType>();
-        private List<CreatureType> seenCreatures_ = new List<CreatureType>();
 
         public SpawningMgr(GameMap map, CombatEngine combatEngine, Action<float> onSkippedTime)
         {
@@ -40,10 +39,6 @@ namespace Game
 
         public void updateSeenCreatures()
         {
-            foreach (CreatureType type in seenCreatures_)
-            {
-                PlayerStats.Instance.addSeenCreature(type);
-            }
         }
     }
 }

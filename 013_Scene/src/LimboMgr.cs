@@ -32,8 +32,7 @@ namespace Limbo {
 
 		public void update(float elapsedTime) {
 			foreach (IUpdatedObjectConditional obj in updatedObjs_.ToArray()) {
-				IFinishableObject finishable = obj as IFinishableObject;
-				if (!obj.update(elapsedTime) || (finishable != null && finishable.isFinished())) {
+				if (!obj.update(elapsedTime)) {
 					updatedObjs_.Remove(obj);
 					obj.free();
 				}

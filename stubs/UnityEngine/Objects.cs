@@ -97,19 +97,16 @@ namespace UnityEngine
             return clone;
         }
 
-        // Engine components copy all their state; project behaviours copy what Unity would
-        // serialize (public and [SerializeField] fields). References into the cloned hierarchy
-        // are pointed at the clones.
+        // Components copy all their state. References into the cloned hierarchy are pointed at
+        // the clones.
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
             {
                 if (t == typeof(MonoBehaviour)) continue;
-                bool engine = t.Assembly == typeof(Object).Assembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
                     object value = f.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out Object mapped)) value = mapped;
                     f.SetValue(to, value);

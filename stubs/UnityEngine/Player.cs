@@ -38,15 +38,8 @@ namespace UnityEngine.StandIn
         public static string ResourcesRoot { get; set; }
 
         // Layer names by index (Unity keeps them in the project settings), for
-        // LayerMask.NameToLayer. Indices 0-5 hold Unity's built-in layers; the host adds the
-        // project's own.
-        public static readonly string[] LayerNames = new string[32]
-        {
-            "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null,
-            null, null, null, null, null, null, null, null,
-            null, null, null, null, null, null, null, null,
-            null, null, null, null, null, null, null, null,
-        };
+        // LayerMask.NameToLayer; the host adds the project's own.
+        public static readonly string[] LayerNames = new string[32];
 
         public static void Step() => Step(FrameTime);
 

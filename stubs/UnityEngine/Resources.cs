@@ -13,8 +13,8 @@ namespace UnityEngine
     // type. A missing file gives null. Each asset is loaded once and then returned again.
     public static class Resources
     {
-        static readonly string[] TextExtensions = { ".txt", ".json", ".xml", ".bytes", ".csv", ".html", ".htm", ".yaml", ".fnt" };
-        static readonly string[] AudioExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
+        static readonly string[] TextExtensions = { ".txt", ".xml" };
+        static readonly string[] AudioExtensions = { ".wav" };
 
         static readonly Dictionary<(Type, string), Object> cache_ = new Dictionary<(Type, string), Object>();
 
