@@ -51,6 +51,21 @@ public class NavTests {
 		Near(V(1, 1), grid.createGoalObject(V(5, 5), true).getPosition());
 	}
 
+	[Theory]
+	[InlineData("t 9.5 -.5 12.5 -.5 11 .5", "9,0 11,0 13,0")]
+	[InlineData("r 8.5 2 13.5 2", "9,2 11,2 13,2")]
+	public void TrianglesAndRaysCoverTheirCellsAwayFromTheOrigin(string shape, string cells) {
+		var grid = new NavGrid(2, 3, 4, V(10, 0));
+		Assert.Equal(cells, string.Join(" ", grid.getCellsInShape(S(shape)).Select(c => $"{c.getPosition().x},{c.getPosition().y}")));
+	}
+
+	[Fact]
+	public void GoalsAndPathsClampIntoAGridAwayFromTheOrigin() {
+		var grid = new NavGrid(1, 3, 3, V(100, 100));
+		Near(V(101, 101), grid.createGoalObject(V(200, 200), false).getPosition());
+		Assert.Same(grid.getCell(V(101, 101)), grid.getCell(grid.createPath(V(200, 200), 0, true, 0).getPosition()));
+	}
+
 	[Fact]
 	public void PathGoesAroundTheWallToTheGoal() {
 		var listener = new Listener();
@@ -98,6 +113,18 @@ public class NavTests {
 		Assert.Equal(135, path.getOrientation(), 3);
 	}
 
+	[Fact]
+	public void StraightPathTurnsToAGoalInsertedAtItsOwnLayer() {
+		var grid = new NavGrid(1, 3, 3);
+		grid.createGoalObject(V(1, -1), false);
+		var path = grid.createPathIgnoreCollisions(V(-1, 1), 0);
+		grid.createGoalObject(V(-1, -1), false);
+		Assert.Equal(270, path.getOrientation(), 3);
+		bool teleported = false;
+		Assert.False(path.move(3, ref teleported));
+		Near(V(0, -1), path.getPosition());
+	}
+
 	[Theory]
 	[InlineData(-1, 1, -1, -1, true)]
 	[InlineData(1, 1, 1, -1, false)]
@@ -107,6 +134,13 @@ public class NavTests {
 	[InlineData(0, 0, 0, 0, true)]
 	public void LineOfSightStopsAtObstacles(float x1, float y1, float x2, float y2, bool hit) {
 		Assert.Equal(hit, WallGrid(new Listener()).hitObstacle(V(x1, y1), V(x2, y2)));
+	}
+
+	[Fact]
+	public void LineOfSightWithinOneCellIsClear() {
+		var grid = new NavGrid(2, 3, 4, V(10, 0));
+		foreach (float x in new[] { 7f, 9, 11 }) NavGridCellObjectArea.CreateObstacle(grid, V(x, 0));
+		Assert.False(grid.hitObstacle(V(13.2f, 2.2f), V(13.6f, 2.6f)));
 	}
 
 	// a 1x4 corridor, cells at x = -1.5, -0.5, 0.5, 1.5, with the goal at its right end

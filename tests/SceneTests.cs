@@ -117,6 +117,19 @@ public class SceneTests
     }
 
     [Fact]
+    public void CameraMovesOnFromWhereABoundsClampLeftIt()
+    {
+        Scene.Camera cam = SceneMgr.Instance.getCamera(ViewportType.WORLD_MAP);
+        cam.moveTo(new Vector2(50, 1000));
+        SceneMgr.Instance.setCameraBounds(ViewportType.WORLD_MAP, new AABBox(0, 2000, 0, 500));
+        Assert.Equal(new Vector2(240, 340), cam.getPosition());
+        cam.move(new Vector2(1000, 1000));
+        Assert.Equal(new Vector2(1240, 340), cam.getPosition());
+        SceneMgr.Instance.setCameraBounds(ViewportType.WORLD_MAP, AABBox.UNLIMITED);
+        cam.moveTo(new Vector2(240, 160));
+    }
+
+    [Fact]
     public void DebugShapesStayForTheirTimeThenLeaveTheScene()
     {
         SceneObject s = new Probe("P", SceneType.MENU, ZGroup.DEFAULT, 0);

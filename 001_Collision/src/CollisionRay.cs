@@ -236,7 +236,7 @@ namespace Collision{
 			span_.y = crossTotal;
 		}
 		/// <summary>
-		/// Built from the local endpoints, so the box is relative to pos_.
+		/// Built from the local endpoints, offset by pos_ into world space.
 		/// </summary>
 		public override AABBox getBounds(){
 			float minX;
@@ -257,7 +257,7 @@ namespace Collision{
 				minY = p2_.y;
 				maxY = p1_.y;
 			}
-			return new AABBox(minX, maxX, minY, maxY);
+			return new AABBox(pos_.x + minX, pos_.x + maxX, pos_.y + minY, pos_.y + maxY);
 		}
 		public override float computeMomentOfInertia(){
 			return 0f;

@@ -391,7 +391,7 @@ namespace Collision {
 		}
 
 		/// <summary>
-		/// The box is in centroid-relative coordinates; pos_ is not added.
+		/// Built from the centroid-relative points, offset by pos_ into world space.
 		/// </summary>
 		public override AABBox getBounds() {
 			float minX, maxX, minY, maxY;
@@ -421,7 +421,7 @@ namespace Collision {
 			} else if (pointC_.y > maxY) {
 				maxY = pointC_.y;
 			}
-			return new AABBox(minX, maxX, minY, maxY);
+			return new AABBox(pos_.x + minX, pos_.x + maxX, pos_.y + minY, pos_.y + maxY);
 		}
 
 		/*

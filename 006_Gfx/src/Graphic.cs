@@ -870,11 +870,11 @@ namespace Gfx {
         }
 
         /// <summary>
-        /// Also unparents this graphic's own object, not only its children.
+        /// Unparents the children's objects, all the way down, but not this graphic's own.
         /// </summary>
         internal void detachChildren() {
-            gameObj_.transform.parent = null;
             for (int childInd = 0, numChildren = children_.Count; childInd < numChildren; childInd++) {
+                children_[childInd].gameObj_.transform.parent = null;
                 children_[childInd].detachChildren();
             }
         }

@@ -72,11 +72,11 @@ public class NavGrid
 
         dims_.reset(tempPos.x, tempPos.x + cellSize * colCount, tempPos.y, tempPos.y + cellSize * rowCount);
         
-        // The clamping box is shrunk very slightly so that a clamped position never lands on the
+        // The clamping box is shrunk a thousandth of a cell so a clamped position never lands on the
         // far boundary. A position exactly on that boundary would floor to a row or column outside
         // the grid.
         clampingDims_ = dims_;
-        clampingDims_.scale(0.999999f);
+        clampingDims_.erode(cellSize * 0.001f);
         
         // create cells
         cellCount_ = rows_ * cols_;
@@ -1122,6 +1122,7 @@ public class NavGrid
         }
 
         NavGridCell stop = getCell(end);
+        if (cell == stop) return false;
 
         // Axis-aligned segments are walked straight along the neighbour links. Lower y is reached
         // through up_, because rows are numbered from minPosY_ upward and up_ is the previous row.

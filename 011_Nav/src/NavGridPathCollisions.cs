@@ -71,7 +71,7 @@ namespace Nav {
             // A position off the grid has no cell; it is clamped inside the grid and the cell
             // looked up again, so currCell_ is never left null by this step.
             if (nextCell == null) {
-                grid_.dims_.clampPosInside(ref pos_);
+                grid_.clampingDims_.clampPos(ref pos_);
                 nextCell = grid_.getCell(pos_);
             }
             // Entering a different cell clears the teleported flag, so a link on the new cell is

@@ -154,7 +154,7 @@ namespace Nav {
         // INHERITED FROM NavGridPath
 
         internal override void addGoal(int goalLayer) {
-            if (goalLayer_ > goalLayer) {
+            if (goalLayer_ >= goalLayer) {
                 goalLayer_ = goalLayer;
                 goal_ = grid_.getGoalCell(goalLayer_);
             }

@@ -160,6 +160,7 @@ public class Camera
       correction.y = bounds_.b_ - vField_.b_;
 
     vField_.move( correction );
+    vPos_ = vField_.center_;
     positionShaker_.moveTo( vField_.center_ );
     unityCam_.transform.position = Vector3Util.FloorCopy( new Vector3( vField_.center_.x, vField_.center_.y, 10f ) );
   }
