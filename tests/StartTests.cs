@@ -1,8 +1,11 @@
 using System.Collections.Generic;
+using System.Linq;
 using AssemblyCSharp;
 using Game;
+using Gfx;
 using Math;
 using Scene;
+using Sound;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -72,6 +75,26 @@ public class StartTests
         int frames = 0;
         for (; !cover.isFadedOut() && frames < 60; frames++) cover.update(1f / 60);
         Assert.InRange(frames, 29, 31);
+    }
+
+    [Fact]
+    public void RunningGameTicksParticlesAndMusicEachFrame()
+    {
+        var em = new ParticleEmitterPoint(true, Vector2.zero, new Math.Range(0, 0), new Math.Range(0, 0), new Math.Range(0, 0));
+        var ps = new ParticleSystem(new ParticleType(em, Math.Range.SHRINK, true, 1f, 10f, new Math.Range(5, 5), new Math.Range(10, 10), Graphic.DUMMY));
+        var so = new GraphicSceneObject(ps, SceneType.MENU);
+        var clip = (SoundObj)LoadableSoundObj.FromJson(Util.Json.Parse("{\"N\":\"theme\",\"P\":\"Assets/Resources/Sound/hit.wav\"}"), false).getValue();
+        SoundId music = SoundMgr.Instance.playMusic(clip);
+        AudioSource channel = Player.Objects.Last(go => go.name == "SoundChannel").GetComponent<AudioSource>();
+        for (int i = 0; i < 36; i++) Player.Step();
+
+        Assert.Equal(0.048f, channel.volume, 4);   // fading in at 0.08 a second
+        Assert.Equal(5, so.gameObjRef_.transform.childCount);
+        SoundMgr.Instance.stopMusic(music);
+        for (int i = 0; i < 60; i++) Player.Step();
+        Assert.False(channel);
+        so.free();
+        ps.free();
     }
 
     [Theory]
