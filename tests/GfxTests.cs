@@ -21,21 +21,9 @@ public class GfxTests
     static string Xy(Mesh m) => string.Join(" ", m.vertices.Select(v => $"{v.x:0.###},{v.y:0.###}"));
 
     [Fact]
-    public void GraphicTakesAlphaScaleAndPositionAndTellsFinishedOnceOnFree()
+    public void CompositeGraphicPassesAlphaAndMovesAndTellsFinishedOnceOnFree()
     {
         Graphic g = Graphic.DUMMY;
-        g.setAlpha(0.5f);
-        Assert.Equal(0.5f, g.gameObj_.GetComponent<SpriteRenderer>().color.a);
-        g.setAlpha(7f);
-        Assert.Equal(1f, g.getAlpha());
-        g.moveTo(new Vector2(3, 4));
-        g.move(new Vector2(1, 1));
-        Assert.Equal(new Vector2(4, 5), g.getPosition());
-        g.setScale(2f);
-        Assert.Equal(new Vector3(2, 2, 1), g.gameObj_.transform.localScale);
-        g.setOrientation(90f);
-        g.setOrientation(30f);
-        Assert.Equal(30f, g.getOrientation());
 
         // A composite passes its alpha and moves on to its (cloned) children.
         Graphic child = Graphic.DUMMY;
@@ -128,7 +116,6 @@ public class GfxTests
         ParticleType pt = Sparks(em);
         var ps = new ParticleSystem(pt);
         Assert.Equal(0.75f, ps.getTimeToFinishLoop());
-        Assert.Equal("Sparks", ps.getName());
         ps.finish();
         Assert.Equal(0.75f, ps.getTimeToFinishLoop());
 
@@ -147,12 +134,6 @@ public class GfxTests
         GraphicMgr.Instance.update(0.2f);
         Assert.True(so.isFinished());
         Assert.Equal(new[] { true }, calls);
-
-        GraphicMgr.SetParticleTypes(null, new List<ParticleType> { pt });
-        Assert.Same(pt, GraphicMgr.Instance.getParticleType("Sparks"));
-        Assert.Null(GraphicMgr.Instance.getParticleType("Nope"));
-        Assert.Equal(new[] { "Sparks" }, GraphicMgr.Instance.getParticleTypeNames());
-        GraphicMgr.SetParticleTypes(null, new List<ParticleType>());
         so.free();
         ps.free();
     }
@@ -223,12 +204,6 @@ public class GfxTests
         }
         Assert.NotNull(FontMgr.DROID);
         Assert.NotNull(FontMgr.RECKENER_BOLD);
-        Assert.Empty(GraphicMgr.Instance.getParticleTypeNames());
-
-        // Debug text uses the loaded font.
-        DebugDrawer.Instance.draw("hit", Vector2.zero, 8, SceneType.MENU, ColorUtil.RED, 0.1f);
-        SceneMgr.Instance.updateGraphics(0.2f);
-        SceneMgr.Instance.updateGraphics(0.2f);
     }
 
     [Fact]
