@@ -129,25 +129,12 @@ public class GfxTests
         GraphicMgr.Instance.update(0.25f);
         Assert.Equal(2, so.gameObjRef_.transform.childCount);
         GraphicMgr.Instance.update(0.3f);
+        Assert.Equal(2, so.gameObjRef_.transform.childCount);   // live particles stay under the system
         Assert.False(so.isFinished());
         Assert.Empty(calls);
         GraphicMgr.Instance.update(0.2f);
         Assert.True(so.isFinished());
         Assert.Equal(new[] { true }, calls);
-        so.free();
-        ps.free();
-    }
-
-    [Fact]
-    public void ParticlesStayUnderTheirSystemWhileTheyLive()
-    {
-        var em = new ParticleEmitterPoint(false, Vector2.zero, new Math.Range(10, 10), new Math.Range(0, 0));
-        var pt = new ParticleType(em, Math.Range.SHRINK, false, 0.3f, 10f, new Math.Range(2, 2), new Math.Range(0.4f, 0.4f), Graphic.DUMMY);
-        var ps = new ParticleSystem(pt);
-        var so = new GraphicSceneObject(ps, SceneType.MENU, new Vector2(100, 50));
-        GraphicMgr.Instance.update(0.25f);
-        GraphicMgr.Instance.update(0.3f);
-        Assert.Equal(2, so.gameObjRef_.transform.childCount);
         so.free();
         ps.free();
     }

@@ -132,15 +132,9 @@ public class NavTests {
 	[InlineData(1, 1, 1.2f, -1, false)]
 	[InlineData(1, 1, 1, 1, false)]
 	[InlineData(0, 0, 0, 0, true)]
+	[InlineData(1.1f, 1.1f, 1.3f, 1.4f, false)]
 	public void LineOfSightStopsAtObstacles(float x1, float y1, float x2, float y2, bool hit) {
 		Assert.Equal(hit, WallGrid(new Listener()).hitObstacle(V(x1, y1), V(x2, y2)));
-	}
-
-	[Fact]
-	public void LineOfSightWithinOneCellIsClear() {
-		var grid = new NavGrid(2, 3, 4, V(10, 0));
-		foreach (float x in new[] { 7f, 9, 11 }) NavGridCellObjectArea.CreateObstacle(grid, V(x, 0));
-		Assert.False(grid.hitObstacle(V(13.2f, 2.2f), V(13.6f, 2.6f)));
 	}
 
 	// a 1x4 corridor, cells at x = -1.5, -0.5, 0.5, 1.5, with the goal at its right end

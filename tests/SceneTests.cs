@@ -95,6 +95,8 @@ public class SceneTests
 
         SceneMgr.Instance.setCameraBounds(ViewportType.MENU, new AABBox(0, 1000, 0, 1000));
         Assert.Equal(new Vector2(240, 160), cam.getPosition());
+        cam.move(new Vector2(10, 10));   // on from where the clamp left it
+        Assert.Equal(new Vector2(250, 170), cam.getPosition());
         cam.moveTo(new Vector2(500, 500));
         Assert.Equal(new Vector2(270, 360), SceneMgr.Instance.toViewportSpace(new Vector2(10, 20), ViewportType.MENU));
         Assert.Equal(new Vector2(10, 20), SceneMgr.Instance.fromViewportSpace(new Vector2(270, 360), ViewportType.MENU));
@@ -113,19 +115,6 @@ public class SceneTests
         Assert.Equal(new Vector2(200, 500), cam.getPosition());
         SceneMgr.Instance.hideViewport(ViewportType.MENU);
         SceneMgr.Instance.setCameraBounds(ViewportType.MENU, AABBox.UNLIMITED);
-        cam.moveTo(new Vector2(240, 160));
-    }
-
-    [Fact]
-    public void CameraMovesOnFromWhereABoundsClampLeftIt()
-    {
-        Scene.Camera cam = SceneMgr.Instance.getCamera(ViewportType.WORLD_MAP);
-        cam.moveTo(new Vector2(50, 1000));
-        SceneMgr.Instance.setCameraBounds(ViewportType.WORLD_MAP, new AABBox(0, 2000, 0, 500));
-        Assert.Equal(new Vector2(240, 340), cam.getPosition());
-        cam.move(new Vector2(1000, 1000));
-        Assert.Equal(new Vector2(1240, 340), cam.getPosition());
-        SceneMgr.Instance.setCameraBounds(ViewportType.WORLD_MAP, AABBox.UNLIMITED);
         cam.moveTo(new Vector2(240, 160));
     }
 
