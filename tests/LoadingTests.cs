@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Loading;
 using Math;
 using UnityEditor;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Util;
 using Xunit;
 using Range = Math.Range;
@@ -113,10 +115,8 @@ namespace Tests {
 			Assert.Equal(new List<uint> { 3, 5 }, LoadingTestData.Ids);
 			Assert.Equal(4, LoadingTestData.Item.count_);
 			Assert.Equal(3f, Assert.IsType<LoadingTestShapeCircle>(LoadingTestData.Shape).radius_);
-			Assert.Equal("Assets/Resources/Loading/Sprite.png", EditorUtilWrapper.GetAssetPath(LoadingTestData.Spr));
-			Assert.Equal("Assets/Resources/Loading/Material.mat", EditorUtilWrapper.GetAssetPath(LoadingTestData.Mat));
-			Assert.Equal("Assets/Resources/Loading/Clip.wav", EditorUtilWrapper.GetAssetPath(LoadingTestData.Clip));
-			Assert.Equal("Assets/Resources/Loading/Thing.prefab", EditorUtilWrapper.GetAssetPath(LoadingTestData.Go));
+			Assert.Equal(new[] { "Sprite", "Material", "Clip", "Thing" },
+				new UnityEngine.Object[] { LoadingTestData.Spr, LoadingTestData.Mat, LoadingTestData.Clip, LoadingTestData.Go }.Select(o => o.name));
 		}
 
 		[Fact]
@@ -169,16 +169,30 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void EditorWindowDrawsTheDataFilesAndSavesThemBack() {
+		public void EditorWindowEditsThroughItsGuiAndSavesOnTheSaveButton() {
 			string before = File.ReadAllText(DataPath);
 			bool inGameMode = EditorUtilWrapper.IN_GAME_MODE;
-			int drawn = EditorGUILayout.controlsDrawn;
 			LoadableDataWindow window = EditorWindow.GetWindow<LoadableDataWindow>();
-			window.SendEvent(new Event());
-			Assert.True(EditorGUILayout.controlsDrawn > drawn);
-			Assert.Equal(inGameMode, EditorUtilWrapper.IN_GAME_MODE);
-			window.save();
-			Assert.Equal(Json.Parse(before).ToString(), File.ReadAllText(DataPath));
+			try {
+				window.SendEvent(new Event());
+				User.Type("Int", 12);
+				User.Press("Add new element to Ids");
+				window.SendEvent(new Event());
+				Assert.Equal(before, File.ReadAllText(DataPath));
+				User.Press("Save");
+				window.SendEvent(new Event());
+				Assert.Equal(inGameMode, EditorUtilWrapper.IN_GAME_MODE);
+
+				LoadingTestData.Clear();
+				LoadableData saved = LoadableData.FromJson(Json.Parse(File.ReadAllText(DataPath)), false);
+				saved.setLoadableTypeInfo(typeof(LoadingTestData));
+				saved.updateLoadables();
+				saved.loadValues();
+				Assert.Equal(12, LoadingTestData.Int);
+				Assert.Equal(new List<uint> { 3, 5, 0 }, LoadingTestData.Ids);
+			} finally {
+				File.WriteAllText(DataPath, before);
+			}
 		}
 	}
 }

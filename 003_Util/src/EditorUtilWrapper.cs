@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEditor;
 using UnityEngine;
 
@@ -15,6 +16,7 @@ namespace Util {
 		public static bool IN_GAME_MODE = true;
 
 		const float INDENT_WIDTH = 15.0f;
+		const string RESOURCES_DIR = "Assets/Resources/";
 		static int savedIndent_;
 
 		public static GUIStyle foldout { get { return EditorStyles.foldout; } }
@@ -37,9 +39,16 @@ namespace Util {
 			return asset;
 		}
 
+		/// <summary>
+		/// While the game runs, the editor's API is not there: the asset loads through Resources by
+		/// its path under Assets/Resources/, without the extension.
+		/// </summary>
 		public static T LoadAssetAtPath<T>(string path) where T : UnityEngine.Object {
 			if (string.IsNullOrEmpty(path)) {
 				return null;
+			}
+			if (IN_GAME_MODE) {
+				return Resources.Load<T>(Path.ChangeExtension(path.Substring(RESOURCES_DIR.Length), null));
 			}
 			return AssetDatabase.LoadAssetAtPath<T>(path);
 		}

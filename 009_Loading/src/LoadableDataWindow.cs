@@ -52,7 +52,7 @@ namespace Loading {
 		/// <summary>
 		/// Asset paths are relative to the project folder, which is the editor's working directory.
 		/// </summary>
-		public void save() {
+		void save() {
 			for (int i = 0; i < types_.Count; ++i) {
 				File.WriteAllText(types_[i].GetDefaultJsonPath(), datas_[i].toJson().ToString());
 			}

@@ -1,9 +1,11 @@
-// Stand-in for Unity's editor API (UnityEditor), the members the project calls. No user is at the
-// keyboard, so every field returns the value it was given; controls are counted, not drawn.
+// Stand-in for Unity's editor API (UnityEditor), the members the project calls. Nothing is drawn;
+// a field returns the value it was given, or what the user (UnityEngine.StandIn.User) typed into
+// the field under its label: the last label drawn before it.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.StandIn;
 
 namespace UnityEditor {
 	public static class EditorGUI {
@@ -22,20 +24,24 @@ namespace UnityEditor {
 	}
 
 	public static class EditorGUILayout {
-		/// <summary>Number of controls drawn since start.</summary>
-		public static int controlsDrawn;
+		static string label_;
 
 		static T Draw<T>(T value) {
-			controlsDrawn++;
-			return value;
+			object typed;
+			return User.TakeTyped(label_, out typed) ? (T)typed : value;
+		}
+
+		static T Draw<T>(string label, T value) {
+			label_ = label;
+			return Draw(value);
 		}
 
 		public static void BeginHorizontal() {}
 		public static void EndHorizontal() {}
-		public static void PrefixLabel(string label) { Draw(label); }
-		public static void LabelField(GUIContent label, params GUILayoutOption[] options) { Draw(label); }
+		public static void PrefixLabel(string label) { label_ = label; }
+		public static void LabelField(GUIContent label, params GUILayoutOption[] options) { label_ = label.text; }
 		public static float FloatField(float value, params GUILayoutOption[] options) { return Draw(value); }
-		public static float FloatField(string label, float value) { return Draw(value); }
+		public static float FloatField(string label, float value) { return Draw(label, value); }
 		public static int IntField(int value) { return Draw(value); }
 		public static string TextField(string text) { return Draw(text); }
 		public static bool Toggle(bool value) { return Draw(value); }
@@ -44,8 +50,8 @@ namespace UnityEditor {
 		public static int Popup(int selectedIndex, string[] displayedOptions) { return Draw(selectedIndex); }
 		public static Enum EnumPopup(Enum selected) { return Draw(selected); }
 		public static UnityEngine.Object ObjectField(UnityEngine.Object obj, Type objType, bool allowSceneObjects, params GUILayoutOption[] options) { return Draw(obj); }
-		public static bool Foldout(bool foldout, string content) { return Draw(foldout); }
-		public static bool Foldout(bool foldout, string content, GUIStyle style) { return Draw(foldout); }
+		public static bool Foldout(bool foldout, string content) { return Draw(content, foldout); }
+		public static bool Foldout(bool foldout, string content, GUIStyle style) { return Draw(content, foldout); }
 	}
 }
 
@@ -62,12 +68,7 @@ namespace UnityEditor {
 			if (assetPath == null || !assetPath.StartsWith(RESOURCES_DIR)) {
 				return null;
 			}
-			string name = assetPath.Substring(RESOURCES_DIR.Length);
-			int dot = name.LastIndexOf('.');
-			if (dot > name.LastIndexOf('/')) {
-				name = name.Substring(0, dot);
-			}
-			T asset = Resources.Load<T>(name);
+			T asset = Resources.Load<T>(System.IO.Path.ChangeExtension(assetPath.Substring(RESOURCES_DIR.Length), null));
 			if (asset != null) {
 				Paths[asset] = assetPath;
 			}

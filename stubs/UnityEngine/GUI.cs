@@ -1,4 +1,39 @@
-// Stand-in for UnityEngine's immediate-mode GUI; nothing is drawn and buttons are never pressed (Unity is not available here).
+// Stand-in for UnityEngine's immediate-mode GUI; nothing is drawn, and a button is pressed only
+// when the host says so (Unity is not available here).
+using System.Collections.Generic;
+
+namespace UnityEngine.StandIn
+{
+    // What a user does in the GUI, given by the host before a draw and used up by it: a press of
+    // the button with a text, a value typed into the field drawn under a label. Either sets
+    // GUI.changed, as the user's action would.
+    public static class User
+    {
+        static string pressed_;
+        static readonly Dictionary<string, object> typed_ = new Dictionary<string, object>();
+
+        public static void Press(string buttonText) => pressed_ = buttonText;
+
+        public static void Type(string label, object value) => typed_[label] = value;
+
+        internal static bool TakePress(string buttonText)
+        {
+            if (pressed_ != buttonText) return false;
+            pressed_ = null;
+            GUI.changed = true;
+            return true;
+        }
+
+        internal static bool TakeTyped(string label, out object value)
+        {
+            if (label == null || !typed_.TryGetValue(label, out value)) { value = null; return false; }
+            typed_.Remove(label);
+            GUI.changed = true;
+            return true;
+        }
+    }
+}
+
 namespace UnityEngine
 {
     public static class GUI
@@ -10,9 +45,9 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static bool Button(GUIContent content, params GUILayoutOption[] options) => false;
+        public static bool Button(GUIContent content, params GUILayoutOption[] options) => StandIn.User.TakePress(content.text);
 
-        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => false;
+        public static bool Button(GUIContent content, GUIStyle style, params GUILayoutOption[] options) => StandIn.User.TakePress(content.text);
 
         public static void Space(float pixels) { }
 
@@ -73,7 +108,7 @@ namespace UnityEngine
             this.text = text;
         }
 
-        internal string text { get; }
+        public string text { get; }
     }
 
     public enum FontStyle
