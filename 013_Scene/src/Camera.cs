@@ -96,8 +96,7 @@ public class Camera
     vField_.moveTo( vPos_ );
     vField_.move( dist );
     clampToBounds();
-    vPos_ = vField_.center_;
-    // vPos_ is stored before the shake is added, so the shaken view may leave the bounds.
+    // clampToBounds stores vPos_ before the shake is added, so the shaken view may leave the bounds.
     vField_.move( positionShaker_.getOffset() );
     unityCam_.transform.position = Vector3Util.RoundCopy( new Vector3( vField_.center_.x, vField_.center_.y, 10f ) );
   }
@@ -106,7 +105,6 @@ public class Camera
   {
     vField_.moveTo( pos );
     clampToBounds();
-    vPos_ = vField_.center_;
     vField_.move( positionShaker_.getOffset() );
     unityCam_.transform.position = Vector3Util.RoundCopy( new Vector3( vField_.center_.x, vField_.center_.y, 10f ) );
   }
