@@ -200,6 +200,11 @@ public class NavTests {
 		Assert.False(grid.isWalledPos(V(-1.5f, 0)));
 		path.free();
 		Assert.True(grid.getCell(V(-1.5f, 0)).canWall());
+		path = grid.createPath(V(-5, 0), 0, false, 0);
+		Assert.False(grid.getCell(V(-1.5f, 0)).canWall());
+		path.setPosition(V(5, 0));
+		Assert.True(grid.getCell(V(-1.5f, 0)).canWall());
+		Assert.False(grid.getCell(V(1.5f, 0)).canWall());
 
 		grid = new NavGrid(1, 3, 3);
 		grid.createGoalObject(V(-1, -1), false);

@@ -44,10 +44,10 @@ namespace Nav {
             orientation_ = 0;
             goalLayer_ = startLayer;
             teleported_ = false;
-            if (!allowWalling) {
-                noWallObj_ = new NavGridNoWallObject(startPos, grid);
-            }
             setPosition(startPos);
+            if (!allowWalling) {
+                noWallObj_ = new NavGridNoWallObject(pos_, grid);
+            }
         }
 
 
@@ -62,17 +62,17 @@ namespace Nav {
             pos_.x = pos.x;
             pos_.y = pos.y;
 
-            // The no-wall object is given the unclamped position, before the clamp below.
-            if (noWallObj_ != null) {
-                noWallObj_.setPosition(pos_);
-            }
-
             NavGridCell nextCell = grid_.getCell(pos_);
             // A position off the grid has no cell; it is clamped inside the grid and the cell
             // looked up again, so currCell_ is never left null by this step.
             if (nextCell == null) {
                 grid_.clampingDims_.clampPos(ref pos_);
                 nextCell = grid_.getCell(pos_);
+            }
+
+            // The no-wall object is given the clamped position, so it always has a cell.
+            if (noWallObj_ != null) {
+                noWallObj_.setPosition(pos_);
             }
             // Entering a different cell clears the teleported flag, so a link on the new cell is
             // used again.
