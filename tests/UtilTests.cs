@@ -157,6 +157,14 @@ namespace Tests
         }
 
         [Fact]
+        public void DrawCircleFillsADiscRowByRow()
+        {
+            var pixels = new Color32[11 * 11];
+            Texture2DUtil.DrawCircle(pixels, new Vector2(5, 5), 2.3f, new Color32(1, 1, 1, 1), 11, 11);
+            Assert.Equal(new[] { 0, 0, 1, 5, 7, 7, 7, 5, 1, 0, 0 }, Enumerable.Range(0, 11).Select(y => pixels.Skip(y * 11).Take(11).Count(p => p.a == 1)));
+        }
+
+        [Fact]
         public void StringEncodingForXmlAndLists()
         {
             Assert.Equal("a«b»c", "a\"b\"c".ToXmlEmbeddable());

@@ -34,8 +34,7 @@ public static class ColorUtil {
 	}
 	
 	public static Color WHITE {
-		// The alpha byte here is 0xFE, so this alpha is 254/255 rather than 1.
-		get { return CreateColor((UInt32)0xFEFFFFFF); }
+		get { return CreateColor((UInt32)0xFFFFFFFF); }
 	}
 
 	public static Color BLACK {

@@ -29,11 +29,10 @@ public static class CompareFunctions {
 	/// Compares two objects using their values.
 	/// </summary>
 	public static int CompareNumbers(float lhs, float rhs) {
-		// Equal values also return 1.
 		if (lhs < rhs) {
 			return -1;
 		} else {
-			return 1;
+			return lhs > rhs ? 1 : 0;
 		}
 	}
 
@@ -41,8 +40,7 @@ public static class CompareFunctions {
 	/// Compares two objects using their values.
 	/// </summary>
 	public static int CompareInts(int lhs, int rhs) {
-		// The sign of the difference gives the order; for example, 3 - 5 = -2 puts 3 first.
-		return lhs - rhs;
+		return lhs.CompareTo(rhs);
 	}
 
 	public static int CompareNamedObjects<T>(T lhs, T rhs) where T : INamed {

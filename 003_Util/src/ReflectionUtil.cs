@@ -145,8 +145,6 @@ public static class ReflectionUtil
 		}
 		Dictionary<string, MethodInfo> methodCache = methodHolderCache[methodName];
 
-		// The key joins short type names with no separator, so (Int32, String) and (Int32String)
-		// or types of the same name in other namespaces share one cache entry.
 		string methodTypesKey = GetAnyMethodTypesKey(methodTypes);
 		if (!methodCache.ContainsKey(methodTypesKey))
 		{
@@ -174,10 +172,10 @@ public static class ReflectionUtil
 			return NO_METHODS_KEY;
 		}
 
-		string result = methodTypes[0].Name;
+		string result = methodTypes[0].FullName;
 		for (int i = 1, n = methodTypes.Length; i < n; ++i)
 		{
-			result += methodTypes[i].Name;
+			result += "," + methodTypes[i].FullName;
 		}
 		return result;
 	}

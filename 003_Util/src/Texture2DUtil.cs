@@ -12,8 +12,7 @@ namespace Util {
             Color32[] pixels, Vector2 center, float radius, Color32 color,
             int texWidth, int texHeight
         ) {
-            // Radius is rounded up before squaring, so a radius of 2.3 spans as 3: sqrRadius is 9.
-            float sqrRadius = MathUtil.Square(Mathf.Ceil(radius));
+            float sqrRadius = MathUtil.Square(radius);
 
             int min_y = Mathf.FloorToInt(Mathf.Max(0f, center.y - radius));
             int max_y =
