@@ -17,11 +17,11 @@ public class InputTests
     }
 
     // Space and the left button pressed in frame s with the mouse at (100,100) and the wheel turned, both released a frame later.
-    static string Log(int s, string moves = "") => $"{s}:32:d~{s}:510:d~{s + 1}:32:u~{s + 1}:510:u.{s}:100:100{moves}.{s}:(0, 1)";
+    static string Log(int s, string moves = "") => $"{s}:32:d~{s}:511:d~{s + 1}:32:u~{s + 1}:511:u.{s}:100:100{moves}.{s}:(0, 1)";
 
     static readonly string[] Heard =
     {
-        "key 32 DOWN", "key 510 DOWN", "START PRESSED", "SPACE PRESSED", "wheel (0, 1)", "START RELEASED", "SPACE RELEASED",
+        "key 32 DOWN", "key 511 DOWN", "START PRESSED", "SPACE PRESSED", "wheel (0, 1)", "START RELEASED", "SPACE RELEASED",
     };
 
     // START is bound to the space key by Data/actions; SPACE is built in. The MAIN_MENU listener is outside the active group.

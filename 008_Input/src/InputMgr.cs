@@ -106,7 +106,7 @@ namespace Input
 				}
 			}
 				
-			return maxVal;
+			return maxVal + 1;
 		}
 		
 		private static CollisionTree<InteractiveObject> CreateInterObjBroadphase ()
@@ -161,7 +161,7 @@ namespace Input
 			
 		/// <summary>
 		/// Cells run from 0 to the largest KeyCode value, plus three extra. With a largest value of
-		/// M, LEFT_CLICK is M+1, RIGHT_CLICK is M+2 and the count is M+3.
+		/// M, BACK is M+1, LEFT_CLICK is M+2, RIGHT_CLICK is M+3 and the count is M+4.
 		/// </summary>
 		private static readonly int KEY_STATE_COUNT = FindKeyCodeArrLength() + 3;//includes extra cells for back button, left-click and right-click
 		
