@@ -88,6 +88,7 @@ namespace Tests
             var range = new Math.Range(2, 6);
             Assert.Equal(new[] { 3f, 5, 6, 6 }, new[] { range.getValue(.25f), range.getInvValue(.25f), range.getBoundedValue(2), range.clamp(7) });
             range = new Math.Range(5, 2);
+            Assert.Equal(new[] { 3f, 5 }, new[] { range.clamp(3), range.clamp(7) });
             range.order();
             Assert.Equal(new[] { 2f, 3 }, new[] { range.start_, range.diff_ });
             var curve = new BezierCurve2D(Vector2.zero, new Vector2(1, 2), new Vector2(2, 0));

@@ -317,8 +317,8 @@ public class CustomTweener : ITweener
 	
 	public float getInvValue(float ratio)
 	{
-		// Uses max_ - ratio, which mirrors the ratio only when min_ is 0.
-		return getValue(max_ - ratio);
+		// Mirrors the ratio about the middle of [min_, max_].
+		return getValue(min_ + max_ - ratio);
 	}
 	
 	/// <summary>

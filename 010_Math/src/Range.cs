@@ -32,7 +32,7 @@ namespace Math
         public float getBoundedValue (float ratio)
         { return ratio < 0 ? start_ : ratio > 1 ? start_ + diff_ : start_ + ratio * diff_; }
         public float clamp (float number)
-        { return number < start_ ? start_ : number > end_ ? end_ : number; }
+        { Range r = this; r.order (); return number < r.start_ ? r.start_ : number > r.end_ ? r.end_ : number; }
 
         /// <summary>
         /// Makes diff non-negative while keeping both end points; (5, 2) becomes (2, 5).
