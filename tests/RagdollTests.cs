@@ -49,10 +49,16 @@ public class RagdollTests : System.IDisposable
         mgr.setGraphicLevel(RagdollGraphicLevel.MID);
         RagdollParticleObject o = Keep(mgr.createRagdollParticleObject(burst, Middle));
         Assert.Equal((4, 0, 75.1f), (o.getTotalParticles(), o.getParticleCount(), o.getDurationLeft()));
+        RagdollParticleObject cut = Keep(mgr.createRagdollParticleObject(burst, Middle));
         mgr.updateGraphics(0.06f);
         Assert.Equal(2, o.getParticleCount());
+        // Finished early, a burst emits nothing more.
+        cut.finish();
         mgr.updateGraphics(0.5f);
-        Assert.Equal(4, o.getParticleCount());
+        Assert.Equal((4, 2), (o.getParticleCount(), cut.getParticleCount()));
+        cut.free();
+        // Finishing after the emission keeps the time reached.
+        o.finish();
         Assert.Equal(74.54f, o.getDurationLeft(), 3);
         Assert.False(o.isFinished());
         // A burst emitted during one long frame: each particle moves on from its slot at its speed.
@@ -91,6 +97,23 @@ public class RagdollTests : System.IDisposable
         Assert.All(at.Skip(10).Take(10), p => Assert.Equal(110f, p.x, 3));
         Assert.All(at.Skip(20).Take(10), p => Assert.Equal(20f, Dist(p, new Vector2(300, 160)), 3));
         Assert.All(at.Skip(30), p => Assert.InRange(Dist(p, new Vector2(400, 160)), 0f, 5.01f));
+    }
+
+    [Fact]
+    public void PushesPastTheSpeedLimitKeepIt()
+    {
+        RagdollMgr mgr = Start(RagdollGraphicLevel.MID);
+        var one = new RagdollParticleType(new Range(1, 1), new Range(0, 0), Color.white);
+        foreach (Vector2 at in new[] { new Vector2(100, 100), new Vector2(300, 100), new Vector2(420, 250) }) Keep(mgr.createRagdollParticleObject(one, at));
+        mgr.updateGraphics(0.2f);
+        // A cone across the 0/360 seam, a push all round and an area push each take a still particle
+        // to 250 plus the root of the rest, a tail of about 0.87 + 265/65.
+        mgr.applyForcePush(new Vector2(0, 110), 150, 1000, 10, 30);
+        mgr.applyForcePush(new Vector2(300, 100), 50, 400);
+        mgr.applyForcePush(new CollisionCircle(new Vector2(420, 250), 50), 400);
+        mgr.render(0, 0);
+        Vector3[] v = Mesh().vertices;
+        Assert.All(new[] { 0, 3, 6 }, i => Assert.InRange(Dist(v[i], (Vector2)(v[i + 1] + v[i + 2]) * 0.5f), 4.7f, 5.1f));
     }
 
     [Fact]

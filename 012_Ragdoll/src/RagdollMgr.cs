@@ -260,8 +260,8 @@ namespace Ragdoll
          float rSqrd = radius*radius;
 
          if( coneAngle < 180 ) {
-            // Brings coneDir into [0,360). The gap b below is not wrapped, so directions close to
-            // the 0/360 seam can still fall outside the cone.
+            // Brings coneDir into [0,360). The gap b below is taken the short way round, so
+            // directions either side of the 0/360 seam are close.
             coneDir = (coneDir + 360)%360;
 
             for( RagdollParticleObject o = objects_.next_; o != objects_; o = o.next_ ) {
@@ -282,6 +282,8 @@ namespace Ragdoll
 
                   if( b < 0 )
                      b = -b;
+                  if( b > 180 )
+                     b = 360 - b;
 
                   if( b >= coneAngle )
                      continue;
@@ -300,11 +302,11 @@ namespace Ragdoll
                   float speed = p.dir_.magnitude;
 
                   // Speed gained above 250 is damped to a square root. For example, going from 100
-                  // to 350 gives 100 + sqrt(350 - 250) = 110. Particles already faster keep their
+                  // to 350 gives 250 + sqrt(350 - 250) = 260. Particles already faster keep their
                   // speed plus the root of the extra.
                   if( speed > p.speed_ && speed > SPD_ATTENUATION_LIMIT ) {
                      float topSpeed = Mathf.Max( p.speed_, SPD_ATTENUATION_LIMIT );
-                     speed = p.speed_ + Mathf.Sqrt( speed - topSpeed );
+                     speed = topSpeed + Mathf.Sqrt( speed - topSpeed );
                   }
 
                   p.speed_ = speed;
@@ -334,7 +336,7 @@ namespace Ragdoll
 
                   if( speed > p.speed_ && speed > SPD_ATTENUATION_LIMIT ) {
                      float topSpeed = Mathf.Max( p.speed_, SPD_ATTENUATION_LIMIT );
-                     speed = p.speed_ + Mathf.Sqrt( speed - topSpeed );
+                     speed = topSpeed + Mathf.Sqrt( speed - topSpeed );
                   }
 
                   p.speed_ = speed;
@@ -375,7 +377,7 @@ namespace Ragdoll
 
                if( speed > p.speed_ && speed > SPD_ATTENUATION_LIMIT ) {
                   float topSpeed = Mathf.Max( p.speed_, SPD_ATTENUATION_LIMIT );
-                  speed = p.speed_ + Mathf.Sqrt( speed - topSpeed );
+                  speed = topSpeed + Mathf.Sqrt( speed - topSpeed );
                }
 
                p.speed_ = speed;

@@ -153,11 +153,12 @@ namespace Ragdoll {
             return finished_;
         }
 
-        /// <summary> Finishes this particle object now, so only remaining particles will yet be emitted. </summary>
+        /// <summary> Finishes this particle object now, so no more particles will be emitted. </summary>
         public void finish() {
-            // Emission stops at the next update because nextEmit_ can no longer be below endTime_
-            // once currTime_ reaches it, while live particles still run out their time.
-            currTime_ = endTime_;
+            // Emission stops because nextEmit_ is put past endTime_, while live particles still
+            // run out their time. A late call leaves the time where it is.
+            currTime_ = Mathf.Max(currTime_, endTime_);
+            nextEmit_ = float.MaxValue;
         }
 
         /// <summary> Gets how many particles this object currently has. </summary>
