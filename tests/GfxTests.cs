@@ -40,10 +40,40 @@ public class GfxTests
         g.addEventListener(cb, GraphicEventType.FINISHED);
         g.removeEventListener(cb, GraphicEventType.FINISHED);
         g.removeEventListener((t, f) => { }, GraphicEventType.FINISHED);
+        Action<GraphicEventType, bool> once = null;
+        once = (type, fired) => g.removeEventListener(once, type);
+        g.addEventListener(once, GraphicEventType.FINISHED);
+        g.addEventListener(cb, GraphicEventType.FINISHED);
         g.free();
-        Assert.Equal(new[] { "FinishedFalse" }, calls);
+        Assert.Equal(new[] { "FinishedFalse", "FinishedFalse" }, calls);
         p.free();
         child.free();
+    }
+
+    [Fact]
+    public void GraphicShowsItsTextureAndFinishesItsLoopInTime()
+    {
+        var g = new Graphic(new Texture2D(64, 32, TextureFormat.ARGB32, false));
+        Assert.Equal(new[] { 64f, 32f }, new[] { g.width_, g.height_ });
+
+        // A looping clip of 1 s at 0.25 s has 0.75 s left: to end within 0.5 s it plays at 1.5.
+        var state = (AnimationState)Activator.CreateInstance(typeof(AnimationState), true);
+        state.length = 1f;
+        state.time = 1.25f;
+        var states = (List<AnimationState>)typeof(Animation).GetField("states_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(g.gameObj_.AddComponent<Animation>());
+        states.Add(state);
+        g.finishInTime(0.5f);
+        Assert.Equal(1.5f, state.speed, 3);
+
+        // Setting a graphic without keeping settings keeps the new graphic's own position.
+        var so = new GraphicSceneObject(g, SceneType.MENU, new Vector2(10, 0));
+        Graphic other = Graphic.DUMMY;
+        other.moveTo(new Vector2(1, 2));
+        so.setGraphic(other);
+        Assert.Equal(new Vector2(1, 2), so.getPosition());
+        so.free();
+        other.free();
+        g.free();
     }
 
     [Fact]
@@ -83,6 +113,17 @@ public class GfxTests
         var tiled = new TiledGraphic(new AABBox(0, 256, 0, 128), mat, 2f);
         Assert.Equal(new[] { new Vector2(0, 0), new Vector2(2, 0), new Vector2(2, 1), new Vector2(0, 1) }, MeshOf(tiled.gameObj_).uv);
         tiled.free();
+
+        // Both halves of a two-point line wind the same way, so a culling material draws both.
+        var line = new TiledGraphic(new List<Vector2> { new Vector2(0, 0), new Vector2(10, 0) }, mat, 2f);
+        Mesh m = MeshOf(line.gameObj_);
+        Func<int, bool> wind = t =>
+        {
+            Vector3 a = m.vertices[m.triangles[t]], b = m.vertices[m.triangles[t + 1]], c = m.vertices[m.triangles[t + 2]];
+            return (b.x - a.x) * (c.y - a.y) > (b.y - a.y) * (c.x - a.x);
+        };
+        Assert.Equal(wind(0), wind(3));
+        line.free();
     }
 
     [Fact]
@@ -118,9 +159,15 @@ public class GfxTests
         Assert.Equal(0.75f, ps.getTimeToFinishLoop());
         ps.finish();
         Assert.Equal(0.75f, ps.getTimeToFinishLoop());
+        ps.setTimeRatio(2f);
+        Assert.Equal(0.375f, ps.getTimeToFinishLoop());
+        ps.setTimeRatio(1f);
 
         var so = new GraphicSceneObject(ps, SceneType.MENU);
         var calls = new List<bool>();
+        Action<GraphicEventType, bool> once = null;
+        once = (t, fired) => so.removeEventListener(once, t);
+        so.addEventListener(once, GraphicEventType.FINISHED);
         so.addEventListener((t, fired) => calls.Add(fired), GraphicEventType.FINISHED);
         GraphicMgr.Instance.setGraphicGroup(GraphicGroup.PAUSE);
         GraphicMgr.Instance.update(5f);

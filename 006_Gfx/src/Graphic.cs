@@ -146,6 +146,7 @@ namespace Gfx {
                 GameObject obj = new GameObject("Image", typeof(SpriteRenderer));
                 SpriteRenderer sr = obj.GetComponent<SpriteRenderer>();
                 sr.material.mainTexture = texture;
+                sr.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 1f);
                 setGameObject(obj);
             }
         }
@@ -429,9 +430,9 @@ namespace Gfx {
         /// Calls the event listeners even if they hadn't subscribed
         /// </summary>
         protected void callEventListeners(GraphicEventType eventType) {
-            List<Action<GraphicEventType, bool>> callbackList = gfxEventListeners_[eventType.val_];
-            // The count is taken once. Listeners added during dispatch are not called this round,
-            // and removing one during dispatch can run the index past the end.
+            // A copy is walked, so listeners added or removed during dispatch take effect from the
+            // next event.
+            List<Action<GraphicEventType, bool>> callbackList = new List<Action<GraphicEventType, bool>>(gfxEventListeners_[eventType.val_]);
             for (int i = 0, count = callbackList.Count; i < count; i++) {
                 Action<GraphicEventType, bool> callback = callbackList[i];
                 // true marks a fired event. free passes false when listeners are dropped.
@@ -505,9 +506,9 @@ namespace Gfx {
             Animation animation = gameObj_.GetComponent<Animation>();
             if (animation != null) {
                 foreach (AnimationState animState in animation) {
-                    // Part of the current loop already played, scaled by speed and summed across
-                    // states. Example: time 2.5, length 1 and speed 2 give 0.5 * 2 = 1.0.
-                    time += (animState.time % animState.length) * animState.speed;
+                    // Part of the current loop still to play, at the time ratio, summed across
+                    // states. Example: time 2.5, length 1 and ratio 2 give 0.5 / 2 = 0.25.
+                    time += (animState.length - animState.time % animState.length) / timeRatio_;
                 }
             }
             return time;
@@ -890,8 +891,9 @@ namespace Gfx {
                 List<Action<GraphicEventType, bool>> callbackList = gfxEventListeners_[i];
                 // Each listener is told, with false, that the graphic is going away. Then the list
                 // is emptied.
-                for (int j = callbackList.Count, k = 0; k < j; k++) {
-                    Action<GraphicEventType, bool> callback = callbackList[k];
+                Action<GraphicEventType, bool>[] callbacks = callbackList.ToArray();
+                for (int j = callbacks.Length, k = 0; k < j; k++) {
+                    Action<GraphicEventType, bool> callback = callbacks[k];
                     callback(eventType, false);
                 }
                 callbackList.Clear();

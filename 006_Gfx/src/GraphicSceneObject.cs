@@ -194,7 +194,7 @@ namespace Gfx
         /// </summary>
         public void setGraphic(Graphic graphic)
         {
-            setGraphic(graphic, true);
+            setGraphic(graphic, false);
         }
 
         /// <summary>

@@ -149,9 +149,9 @@ namespace Gfx {
 		}
 
         public override float getTimeToFinishLoop() {
-            // Remaining emission time plus the longest particle lifetime, scaled by the time
-            // ratio. For example, (10 - 4 + 0.4) * 1 = 6.4.
-            return (endTime_ - currTime_ + particleType_.particleLifetime_.end_) * getTimeRatio();
+            // Remaining emission time plus the longest particle lifetime, in real time at the time
+            // ratio. For example, (10 - 4 + 0.4) / 2 = 3.2.
+            return (endTime_ - currTime_ + particleType_.particleLifetime_.end_) / getTimeRatio();
         }
         public override bool isFinished() {
             return finished_;

@@ -225,6 +225,7 @@ namespace Gfx {
 			}
 			else {
 				textWrapped_ = text_;
+				lineCount_ = text_.Split(NEW_LINE).Length;
 			}
 			
 			textMesh_.text = textWrapped_;

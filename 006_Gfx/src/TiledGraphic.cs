@@ -109,7 +109,7 @@ namespace Gfx {
 				
 				// The offset is divided by the texture height for both axes, so X is scaled
 				// correctly only for square textures.
-				tileOffset = tileOffset * tileScale / material.mainTexture.height;
+				tileOffset = tileOffset / tileScale / material.mainTexture.height;
 				Vector2[] uvs = {tileOffset + Vector2Util.ZERO, tileOffset + new Vector2(uvMaxX, 0), tileOffset + new Vector2(uvMaxX, uvMaxY), tileOffset + new Vector2(0, uvMaxY)};
 
 				// The corner order matches the uvs array above, and the indices build the two
@@ -214,7 +214,7 @@ namespace Gfx {
 			
 			Vector3[] vertices = new Vector3[] {start - normal, start + normal, end - normal, end + normal};
 			Vector2[] uvs = new Vector2[] {Vector2Util.ZERO, Vector2Util.UNIT_Y, Vector2Util.UNIT_X, Vector2Util.ONE};
-			int[] indices = new int[] {0, 1, 3, 0, 2, 3};
+			int[] indices = new int[] {0, 1, 3, 0, 3, 2};
 			
 			Color32[] colors = new Color32[] {color, color, color, color};
 			

@@ -48,7 +48,8 @@ namespace UnityEngine
         }
 
         // World-space box around the geometry: the text of a TextMesh, else the vertices of the
-        // MeshFilter's mesh, else an empty box at the transform's position.
+        // MeshFilter's mesh, else a SpriteRenderer's sprite, else an empty box at the transform's
+        // position.
         public Bounds bounds
         {
             get
@@ -74,6 +75,8 @@ namespace UnityEngine
             MeshFilter filter = GetComponent<MeshFilter>();
             Mesh mesh = filter != null ? filter.sharedMesh : null;
             min = max = new Vector3(0f, 0f, 0f);
+            Sprite sprite = (this as SpriteRenderer)?.sprite;
+            if (sprite != null) { min = sprite.min_; max = sprite.max_; return true; }
             if (mesh == null || mesh.vertices_.Length == 0) return false;
             min = max = mesh.vertices_[0];
             foreach (Vector3 v in mesh.vertices_)
@@ -94,6 +97,7 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer
     {
         public Color color { get; set; } = Color.white;
+        public Sprite sprite { get; set; }
     }
 
     public sealed class MeshFilter : Component
@@ -277,7 +281,17 @@ namespace UnityEngine
 
     public sealed class Sprite : Object
     {
+        internal Vector3 min_, max_;
+
         Sprite() { }
+
+        // Only the local box is kept: the rect's size in units, placed around the pivot.
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
+        {
+            Vector3 size = new Vector3((rect.xMax - rect.xMin) / pixelsPerUnit, (rect.yMax - rect.yMin) / pixelsPerUnit, 0f);
+            Vector3 min = new Vector3(-pivot.x * size.x, -pivot.y * size.y, 0f);
+            return new Sprite { min_ = min, max_ = min + size };
+        }
     }
 
     public sealed class Font : Object
