@@ -27,6 +27,14 @@ namespace Tests {
 		}
 	}
 
+	public struct LoadingTestPoint {
+		internal int x_;
+		public LoadingTestPoint() { x_ = 0; } // ReflectionUtil.CreateDefault finds only a declared constructor
+		static List<Loadable> GetLoadableParams() {
+			return new List<Loadable> { LoadableInt.CreateInstance("X", 0, LoadableUtil.SetVarByNameCallback<LoadingTestPoint, int>("x_")) };
+		}
+	}
+
 	public class LoadingTestShape {}
 
 	public class LoadingTestShapeCircle : LoadingTestShape {
@@ -41,7 +49,7 @@ namespace Tests {
 		internal static int Int; internal static uint Uint; internal static float Float; internal static double Double;
 		internal static bool Bool; internal static string Str; internal static Vector2 V2; internal static Vector3 V3; internal static Vector4 V4;
 		internal static Color Col; internal static Range Rng; internal static AABBox Box; internal static LoadingTestEnum En;
-		internal static LoadingTestKind Kind; internal static List<uint> Ids; internal static LoadingTestItem Item; internal static LoadingTestShape Shape;
+		internal static LoadingTestKind Kind; internal static List<uint> Ids; internal static LoadingTestItem Item; internal static LoadingTestPoint Point; internal static LoadingTestShape Shape;
 		internal static Sprite Spr; internal static Material Mat; internal static AudioClip Clip; internal static GameObject Go;
 
 		static Action<object, T> Set<T>(string field) { return LoadableUtil.SetVarByNameCallback<LoadingTestData, T>(field); }
@@ -64,6 +72,7 @@ namespace Tests {
 				LoadableCustomEnum.CreateInstance("Kind", LoadingTestKind.PLAIN, Set<LoadingTestKind>("Kind")),
 				LoadableList.CreateInstance<uint>("Ids", null, Set<List<uint>>("Ids")),
 				LoadableObject.CreateInstance<LoadingTestItem>("Item", Set<LoadingTestItem>("Item")),
+				LoadableObject.CreateInstance<LoadingTestPoint>("Point", Set<LoadingTestPoint>("Point")),
 				LoadableObject.CreateInstance<LoadingTestShape>("Shape", Set<LoadingTestShape>("Shape")),
 				LoadableSprite.CreateInstance("Spr", null, Set<Sprite>("Spr")),
 				LoadableMaterial.CreateInstance("Mat", null, Set<Material>("Mat")),
@@ -75,7 +84,7 @@ namespace Tests {
 		internal static void Clear() {
 			Int = 0; Uint = 0; Float = 0f; Double = 0; Bool = false; Str = null; V2 = Vector2.zero; V3 = new Vector3(); V4 = new Vector4();
 			Col = Color.white; Rng = new Range(0f, 0f); Box = new AABBox(0f, 0f); En = LoadingTestEnum.Zero; Kind = null; Ids = null;
-			Item = null; Shape = null; Spr = null; Mat = null; Clip = null; Go = null;
+			Item = null; Point = new LoadingTestPoint(); Shape = null; Spr = null; Mat = null; Clip = null; Go = null;
 		}
 	}
 
@@ -99,7 +108,7 @@ namespace Tests {
 
 		static void AssertLoaded() {
 			Assert.Equal(7, LoadingTestData.Int);
-			Assert.Equal(9u, LoadingTestData.Uint);
+			Assert.Equal(3000000000u, LoadingTestData.Uint);
 			Assert.Equal(0.25f, LoadingTestData.Float);
 			Assert.Equal(2.5, LoadingTestData.Double);
 			Assert.True(LoadingTestData.Bool);
@@ -114,6 +123,7 @@ namespace Tests {
 			Assert.Same(LoadingTestKind.FANCY, LoadingTestData.Kind);
 			Assert.Equal(new List<uint> { 3, 5 }, LoadingTestData.Ids);
 			Assert.Equal(4, LoadingTestData.Item.count_);
+			Assert.Equal(6, LoadingTestData.Point.x_);
 			Assert.Equal(3f, Assert.IsType<LoadingTestShapeCircle>(LoadingTestData.Shape).radius_);
 			Assert.Equal(new[] { "Sprite", "Material", "Clip", "Thing" },
 				new UnityEngine.Object[] { LoadingTestData.Spr, LoadingTestData.Mat, LoadingTestData.Clip, LoadingTestData.Go }.Select(o => o.name));
@@ -169,6 +179,21 @@ namespace Tests {
 		}
 
 		[Fact]
+		public void EntriesWithNoTypeAreDroppedWhenTheEditorRebuildsTheList() {
+			string text = File.ReadAllText(DataPath);
+			string stale = text.Replace("\"L\": [", "\"L\": [{\"T\": \"\"},").Replace("\"N\": \"Item\", \"P\": [", "\"N\": \"Item\", \"P\": [{\"T\": \"\"},");
+			LoadableData data = LoadableData.FromJson(Json.Parse(stale), true);
+			data.setLoadableTypeInfo(typeof(LoadingTestData));
+			data.OnGUI();
+			Assert.Equal(Entry(Json.Parse(text), "Item"), Entry(data.toJson(), "Item"));
+
+			data = LoadableData.IterativeFromJson(Json.Parse(stale), true).Last();
+			data.setLoadableTypeInfo(typeof(LoadingTestData));
+			foreach (VoidType step in data.iterativeUpdateLoadables()) {}
+			Assert.Equal(Entry(Json.Parse(text), "Item"), Entry(data.toJson(), "Item"));
+		}
+
+		[Fact]
 		public void EditorWindowEditsThroughItsGuiAndSavesOnTheSaveButton() {
 			string before = File.ReadAllText(DataPath);
 			bool inGameMode = EditorUtilWrapper.IN_GAME_MODE;
@@ -189,6 +214,7 @@ namespace Tests {
 				saved.updateLoadables();
 				saved.loadValues();
 				Assert.Equal(12, LoadingTestData.Int);
+				Assert.Equal(3000000000u, LoadingTestData.Uint);
 				Assert.Equal(new List<uint> { 3, 5, 0 }, LoadingTestData.Ids);
 			} finally {
 				File.WriteAllText(DataPath, before);

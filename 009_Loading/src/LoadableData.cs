@@ -216,7 +216,7 @@ namespace Loading
         for (int j = 0, count2 = loadables_.Count; j < count2; ++j)
         {
           var ploadable = loadables_[j];
-          if (ploadable.name_ == loadable.name_)
+          if (ploadable != null && ploadable.name_ == loadable.name_)
           {
             if (ploadable.isSameType(loadable))
             {

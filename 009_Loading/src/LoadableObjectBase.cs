@@ -113,7 +113,8 @@ namespace Loading {
         /// members in the same order, which updateLoadable is meant to ensure.
         /// </summary>
         public object getValueHelper<T>() {
-            var value = ReflectionUtil.CreateDefault<T>();
+            // Boxed once, so the children write a struct's fields into the value returned.
+            object value = ReflectionUtil.CreateDefault<T>();
             var loadables = LoadableUtil.GetCachedLoadableParams(typeof(T));
             // updateLoadables()将loadables列表与valueType_匹配。如果不是这样的话，在这里会出现故障(例如，Debug.Assert会触发)。
             Debug.Assert(loadables.Count == loadables_.Count, 
@@ -142,7 +143,7 @@ namespace Loading {
         }
 
         public IEnumerable<object> iterativeGetValueHelper<T>() {
-            var value = ReflectionUtil.CreateDefault<T>();
+            object value = ReflectionUtil.CreateDefault<T>();
             yield return null;
             var loadables = LoadableUtil.GetCachedLoadableParams(typeof(T));
             yield return null;
@@ -212,7 +213,7 @@ namespace Loading {
                 for (int n = loadables_.Count, k = 0; k < n; ++k) {
                     Loadable oldParam = loadables_[k];
                     // 选取参数名相同的参数
-                    if (oldParam.name_ == newParam.name_) {
+                    if (oldParam != null && oldParam.name_ == newParam.name_) {
                         //检查负载是否为相同类型，否则将操纵覆盖领域描述项类型
                         if (oldParam.isSameType(newParam)) {
                             oldParam.updateLoadable();
@@ -246,7 +247,7 @@ namespace Loading {
                 for (int n = loadables_.Count, k = 0; k < n; ++k) {
                     Loadable oldParam = loadables_[k];
                     // -选取参数名相同的参数
-                    if (oldParam.name_ == newParam.name_) {
+                    if (oldParam != null && oldParam.name_ == newParam.name_) {
                         //检查负载是否为相同类型，否则将操纵覆盖领域描述项类型
                         if (oldParam.isSameType(newParam)) {
                             var coro = oldParam.iterativeUpdateLoadables().GetEnumerator();

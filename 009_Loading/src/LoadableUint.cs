@@ -63,7 +63,10 @@ public class LoadableUint : Loadable {
         Util.EditorUtilWrapper.BeginTempIndent();
         // Negative values are shown as 0, but only what the user enters is written back, so a
         // negative field stays stored until edited.
-        param_ = Util.EditorUtilWrapper.IntField(param_ < 0 ? 0 : param_);
+        var entered = Util.EditorUtilWrapper.IntField(param_ < 0 ? 0 : param_);
+        if (UnityEngine.GUI.changed) {
+            param_ = entered;
+        }
         Util.EditorUtilWrapper.EndTempIndent();
 
         Util.EditorUtilWrapper.EndHorizontal();
