@@ -320,9 +320,13 @@ namespace Loading
             EditorUtilWrapper.IndentedPrefixLabel(name_);
             EditorUtilWrapper.BeginTempIndent();
 
-            // The edit goes through a float, so a value is rounded to float precision once the
-            // field is drawn. For example 0.1 becomes about 0.100000001490116.
-            param_ = EditorUtilWrapper.FloatField(name_, (float)param_);
+            // The edit goes through a float, so only a value the user enters is rounded to float
+            // precision. For example 0.1 becomes about 0.100000001490116.
+            float entered = EditorUtilWrapper.FloatField((float)param_);
+            if (GUI.changed)
+            {
+                param_ = entered;
+            }
 
             EditorUtilWrapper.EndTempIndent();
             EditorUtilWrapper.EndHorizontal();

@@ -46,9 +46,9 @@ public class LoadableVector2 : LoadableParam<UnityEngine.Vector2> {
     protected override Util.JsonNode doToJson() {
         var jsonNode = Util.Json.Create();
         jsonNode["N"] = name_;
-        // Saved as Vector2.ToString text, so FromJson relies on Vector2Util.Parse reading that
-        // same format back.
-        jsonNode["P"] = param_.ToString();
+        // Saved in Vector2.ToString's "(x, y)" layout with round-trip components, so
+        // Vector2Util.Parse reads back the same value.
+        jsonNode["P"] = "(" + param_.x.ToString("R") + ", " + param_.y.ToString("R") + ")";
         return jsonNode;
     }
 

@@ -53,9 +53,9 @@ public class LoadableVector3 : LoadableParam<UnityEngine.Vector3> {
     protected override Util.JsonNode doToJson() {
         var jsonNode = Util.Json.Create();
         jsonNode["N"] = name_;
-        // The text comes from Vector3.ToString, which Vector3Util.Parse must accept on load;
-        // rounding in that text can change the value after a round trip.
-        jsonNode["P"] = param_.ToString();
+        // The text has Vector3.ToString's layout, which Vector3Util.Parse accepts on load, with
+        // round-trip components, so nothing is rounded.
+        jsonNode["P"] = "(" + param_.x.ToString("R") + ", " + param_.y.ToString("R") + ", " + param_.z.ToString("R") + ")";
         return jsonNode;
     }
 

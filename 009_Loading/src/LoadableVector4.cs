@@ -62,9 +62,9 @@ public class LoadableVector4 : LoadableParam<UnityEngine.Vector4> {
     protected override Util.JsonNode doToJson() {
         var jsonNode = Util.Json.Create();
         jsonNode["N"] = name_;
-        // Vector4.ToString produces the stored text; Vector4Util.Parse has to read that format,
-        // and rounded components won't reload exactly.
-        jsonNode["P"] = param_.ToString();
+        // The stored text has Vector4.ToString's layout, which Vector4Util.Parse reads; the
+        // components are written round-trip, so they reload exactly.
+        jsonNode["P"] = "(" + param_.x.ToString("R") + ", " + param_.y.ToString("R") + ", " + param_.z.ToString("R") + ", " + param_.w.ToString("R") + ")";
         return jsonNode;
     }
 
