@@ -55,6 +55,12 @@ public class SoundTests
         mgr.update(0.1f);
         Assert.False(first);
         Assert.True(second);
+        // An interruptable sound that plays to its end is freed without being stopped.
+        mgr.playInterruptableSound(hit);
+        AudioSource once = Channel("once");
+        Player.Step(1f);
+        mgr.update(0.1f);
+        Assert.False(once);
     }
 
     [Fact]
@@ -83,6 +89,8 @@ public class SoundTests
         mgr.update(0.25f);
         Assert.Equal(0.1f, music.volume, 4);
         Assert.Equal(new[] { MusicEventType.STARTED }, events);
+        // Silenced while fading out, it still ends.
+        mgr.setMusicVolume(0f);
         mgr.update(0.25f);
         Assert.False(music);
         Assert.Equal(0f, mgr.getMusicPosition(id));
@@ -91,5 +99,29 @@ public class SoundTests
         mgr.update(0.1f);
         Assert.Equal(new[] { MusicEventType.STARTED, MusicEventType.STOPPED, MusicEventType.STARTED, MusicEventType.ENDED }, events);
         Assert.Equal(0f, mgr.getMusicPosition(ended));
+    }
+
+    [Fact]
+    public void QueuedMusicStartsOnceLoaded()
+    {
+        SoundObj hit = Hit();
+        SoundMgr mgr = SoundMgr.Instance;
+        SoundObj song = new SoundObj("hit"), intro = new SoundObj("hit"), dropped = new SoundObj("hit");
+        Assert.Equal("Sound/hit", song.ToString());
+        SoundId theme = mgr.playMusic(new SoundObj("theme"));
+        SoundId id = mgr.playMusic(song, false, 0.5f, false);
+        SoundId pair = mgr.playMusic(intro, hit, false, 0.25f);
+        mgr.stopMusic(mgr.playMusic(dropped, true));
+        song.startAsyncLoad();
+        intro.startAsyncLoad();
+        dropped.startLoad();
+        Player.Step();
+        mgr.update(0.1f);
+        Assert.Equal((0.5f, 0.25f), (mgr.getMusicPosition(id), mgr.getMusicPosition(pair)));
+        mgr.stopMusic(id);
+        mgr.stopMusic(pair);
+        mgr.stopMusic(theme);
+        mgr.update(1f);
+        Assert.Null(Channel("dropped"));
     }
 }

@@ -58,16 +58,18 @@ namespace Sound {
 		// MUSIC_NO_PARALLEL, queued new music 
 		private List<SoundId> queuedMusicIds_ = new List<SoundId>();
 		/// <summary>
-		/// Three parallel lists of music waiting for its clip to finish loading; update starts each
+		/// Four parallel lists of music waiting for its clip to finish loading; update starts each
 		/// entry once it is loaded.
 		/// </summary>
 		private List<SoundObj> queuedMusic_ = new List<SoundObj>();
 		private List<bool> queuedLoop_ = new List<bool>();
+		private List<float> queuedPosition_ = new List<float>();
 
 		// MUSIC_NO_PARALLEL, queued new music for loop_start/loop_end
 		private List<SoundId> queuedMusicLoopIds_ = new List<SoundId>();
 		private List<Pair<SoundObj,SoundObj>> queuedMusicLoop_ = new List<Pair<SoundObj,SoundObj>>();
 		private List<bool> queuedMusicLoopLoop_ = new List<bool>();
+		private List<float> queuedMusicLoopPosition_ = new List<float>();
 
 		/// <summary>
 		/// fadingTimes_[i] holds the fade duration for fadingMusic_[i]; both are removed together.
@@ -116,12 +118,13 @@ namespace Sound {
 					SoundObj sound = queuedMusic_[itr];
 					if ( sound.isLoaded() ) {
 						musicIds_.Add( queuedMusicIds_[itr] );
-						musicChannels_.Add( new SoundChannel( sound.snd_, 0.0f, queuedLoop_[itr], 0, 0.0f ) );
+						musicChannels_.Add( new SoundChannel( sound.getAudioClip(), 0.0f, queuedLoop_[itr], 0, queuedPosition_[itr] ) );
 
 						// Remove the one we just played, we don't need it anymore.
 						ListUtil.RemoveAtWithLastSwap( queuedMusic_, itr );
 						ListUtil.RemoveAtWithLastSwap( queuedMusicIds_, itr );
 						ListUtil.RemoveAtWithLastSwap( queuedLoop_, itr );
+						ListUtil.RemoveAtWithLastSwap( queuedPosition_, itr );
 						--tempSize;
 
 						// STARTED is sent only once a queued track actually starts, not when it
@@ -140,12 +143,13 @@ namespace Sound {
 					if ( sound.first_.isLoaded() && sound.second_.isLoaded() ) {
 						musicIds_.Add( queuedMusicLoopIds_[itr] );
 						musicChannels_.Add( new SoundChannelLoop(  
-							                                        sound.first_.snd_, sound.second_.snd_, 0.0f, 0, 0.0f, queuedMusicLoopLoop_[itr]) );
+							                                        sound.first_.getAudioClip(), sound.second_.getAudioClip(), 0.0f, 0, queuedMusicLoopPosition_[itr], queuedMusicLoopLoop_[itr]) );
 
 						// Remove the one we just played, we don't need it anymore.
 						ListUtil.RemoveAtWithLastSwap( queuedMusicLoop_, itr );
 						ListUtil.RemoveAtWithLastSwap( queuedMusicLoopIds_, itr );
 						ListUtil.RemoveAtWithLastSwap( queuedMusicLoopLoop_, itr );
+						ListUtil.RemoveAtWithLastSwap( queuedMusicLoopPosition_, itr );
 						--tempSize;
 
 						sendMusicEvent( MusicEventType.STARTED );
@@ -167,6 +171,16 @@ namespace Sound {
 						snd.free();
 						--tempSize;
 					}
+				}
+			}
+
+			///////////// interruptable sfx - remove completed
+			for ( itr = continuousChannels_.Count - 1; itr >= 0; --itr ) {
+				// Walking backwards, the last element swapped into a removed slot is already checked.
+				if ( !continuousChannels_[itr].isPlaying() ) {
+					continuousChannels_[itr].free();
+					ListUtil.RemoveAtWithLastSwap( continuousChannels_, itr );
+					ListUtil.RemoveAtWithLastSwap( continuousIds_, itr );
 				}
 			}
 
@@ -372,7 +386,7 @@ namespace Sound {
 					int tempSize = musicChannels_.Count;
 					for ( int itr = 0; itr < tempSize; ++itr ) {
 						SoundChannel channel = musicChannels_[ itr ];
-						if ( channel.isPlayingClip( music.snd_ ) ) {
+						if ( channel.isPlayingClip( music.getAudioClip() ) ) {
 							// We just return the already playing music track.
 							id = musicIds_[itr];
 
@@ -384,7 +398,7 @@ namespace Sound {
 				// If we haven't returned, create a new sound channel.
 				id = new SoundId();
 				// New music starts at volume 0 and relies on update to fade it in.
-				SoundChannel newSound = new SoundChannel( music.snd_, 0.0f, loop, 0, position );
+				SoundChannel newSound = new SoundChannel( music.getAudioClip(), 0.0f, loop, 0, position );
 				musicIds_.Add( id );
 				musicChannels_.Add( newSound );
 
@@ -395,7 +409,7 @@ namespace Sound {
 					int tempSize = queuedMusic_.Count;
 					for ( int itr = 0; itr < tempSize; ++itr ) {
 						SoundObj aMusic = queuedMusic_[ itr ];
-						if ( aMusic.snd_ == music.snd_ ) {
+						if ( aMusic == music ) {
 							// We just return the already queued music track.
 							id = queuedMusicIds_[itr];
 							// Queuing an already-queued track again only refreshes its loop flag;
@@ -414,6 +428,7 @@ namespace Sound {
 				// something else loads it.
 				queuedMusic_.Add( music );
 				queuedLoop_.Add( loop );
+				queuedPosition_.Add( position );
 			}
 
 
@@ -443,7 +458,7 @@ namespace Sound {
 						SoundChannel channel = musicChannels_[ itr ];
 						// Both clips must match on one channel, so a lone intro or loop clip
 						// playing elsewhere does not count.
-						if ( channel.isPlayingClip( start.snd_ ) && channel.isPlayingClip( loop.snd_ ) ) {
+						if ( channel.isPlayingClip( start.getAudioClip() ) && channel.isPlayingClip( loop.getAudioClip() ) ) {
 							// We just return the already playing music track.
 							id = musicIds_[itr];
 
@@ -455,7 +470,7 @@ namespace Sound {
 				// If we haven't returned, create a new sound channel.
 				id = new SoundId();
 				// The loop variant starts its intro at once and schedules its loop part.
-				SoundChannel newSound = new SoundChannelLoop( start.snd_, loop.snd_, 0.0f, 0, position, loopMoreThanOnce );
+				SoundChannel newSound = new SoundChannelLoop( start.getAudioClip(), loop.getAudioClip(), 0.0f, 0, position, loopMoreThanOnce );
 				musicIds_.Add( id );
 				musicChannels_.Add( newSound );
 
@@ -466,8 +481,8 @@ namespace Sound {
 					int tempSize = queuedMusicLoop_.Count;
 					for ( int itr = 0; itr < tempSize; ++itr ) {
 						Pair<SoundObj,SoundObj> musicPair = queuedMusicLoop_[ itr ];
-						if ( musicPair.first_.snd_ == start.snd_ && 
-							 musicPair.second_.snd_ == loop.snd_ ) {
+						if ( musicPair.first_ == start && 
+							 musicPair.second_ == loop ) {
 							// We just return the already queued music track.
 							id = queuedMusicLoopIds_[itr];
 							queuedMusicLoopLoop_[itr] = loopMoreThanOnce;
@@ -482,6 +497,7 @@ namespace Sound {
 				queuedMusicLoopIds_.Add( id );
 				queuedMusicLoop_.Add( new Pair<SoundObj, SoundObj>( start, loop ) );
 				queuedMusicLoopLoop_.Add( loopMoreThanOnce );
+				queuedMusicLoopPosition_.Add( position );
 			}
 
 
@@ -548,6 +564,22 @@ namespace Sound {
 					return;
 				}
 			}
+
+			// Music still waiting to load is dropped from its queue, so it never starts.
+			if ( !removeQueued( soundId, queuedMusicIds_, queuedMusic_, queuedLoop_, queuedPosition_ ) )
+				removeQueued( soundId, queuedMusicLoopIds_, queuedMusicLoop_, queuedMusicLoopLoop_, queuedMusicLoopPosition_ );
+		}
+
+		private static bool removeQueued<T>( SoundId soundId, List<SoundId> ids, List<T> music, List<bool> loops, List<float> positions ) {
+			int itr = ids.FindIndex( id => id.id_ == soundId.id_ );
+			if ( itr < 0 )
+				return false;
+
+			ListUtil.RemoveAtWithLastSwap( ids, itr );
+			ListUtil.RemoveAtWithLastSwap( music, itr );
+			ListUtil.RemoveAtWithLastSwap( loops, itr );
+			ListUtil.RemoveAtWithLastSwap( positions, itr );
+			return true;
 		}
 
 		public float getMusicPosition( SoundId soundId ) {
@@ -584,7 +616,8 @@ namespace Sound {
 						channel.setVolume( volume );
 				}
 
-				foreach( SoundChannel channel in musicChannels_ ) {
+				// Also cap channels fading out, or a fade scaled to a zero volume never ends.
+				foreach( SoundChannel channel in fadingMusic_ ) {
 					if ( channel.getVolume() > volume )
 						channel.setVolume( volume );
 				}

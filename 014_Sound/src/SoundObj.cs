@@ -60,11 +60,11 @@ namespace Sound {
 			return obj;
 		}
 		public String getName(){
-			// Needs a loaded clip, since it reads the name from snd_.
-			return snd_.name;
+			// Until the clip is loaded, the path it loads from names it.
+			return snd_ != null ? snd_.name : soundPath_;
 		}
 		public override string ToString() {
-			return snd_.name;
+			return getName();
 		}
 		public static SoundObj Parse( string data ) {
 			SoundObj obj = new SoundObj( data );
