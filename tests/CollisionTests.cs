@@ -9,9 +9,9 @@ using Xunit;
 [Collection("Engine")]
 public class CollisionTests {
 	// "c x y r" circle, "b x y ex ey" box, "g x y x y ..." polygon, "p x y" point, "r x1 y1 x2 y2" ray,
-	// "t ax ay bx by cx cy" triangle, "a shape|shape..." assembly
+	// "t ax ay bx by cx cy" triangle, "a shape|shape..." assembly (";" parts an assembly inside one)
 	internal static CollisionShape S(string spec) {
-		if (spec.StartsWith("a ")) return new CollisionShapeAssembly(spec.Substring(2).Split('|').Select(S).ToArray());
+		if (spec.StartsWith("a ")) return new CollisionShapeAssembly(spec.Substring(2).Split('|').Select(p => S(p.Replace(';', '|'))).ToArray());
 		var f = spec.Split(' ').Skip(1).Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray();
 		Vector2 V(int i) => new Vector2(f[i], f[i + 1]);
 		switch (spec[0]) {
@@ -60,6 +60,8 @@ public class CollisionTests {
 	[InlineData("p 1 1", "t 0 0 4 0 0 4", 1f, 0, 1)]
 	[InlineData("c 2 .5 1", "r 0 0 4 0", .5f, 0, -1)]
 	[InlineData("c 1.5 0 1", "a c 0 0 1", .5f, -1, 0)]
+	[InlineData("c 1.5 0 1", "a c 20 0 1|a c 0 0 1;c 10 0 1", .5f, -1, 0)]
+	[InlineData("t 3 3 -1 3 3 -1", "a t 0 0 4 0 0 4", 1.4142f, -.7071f, -.7071f)]
 	public void OverlapDepthAndAxis(string lhs, string rhs, float depth, float ax, float ay) {
 		Vector2 axis = Vector2.zero;
 		Assert.Equal(depth, S(lhs).getOverlap(S(rhs), ref axis), 4);
@@ -90,6 +92,13 @@ public class CollisionTests {
 		asm.rotate(90);
 		Assert.True(asm.collidesWith(S("c 12 2.5 .6")));
 		Assert.False(asm.collidesWith(S("c 15.5 0 .6")));
+	}
+
+	[Theory]
+	[InlineData("g 0 0 0 2 4 2 6 0", 25.7778f)]
+	[InlineData("t 0 0 4 0 0 3", 8.3333f)]
+	public void MomentOfInertiaOfAnIrregularShape(string shape, float expected) {
+		Assert.Equal(expected, S(shape).computeMomentOfInertia(), 3);
 	}
 
 	[Fact]
@@ -142,5 +151,20 @@ public class CollisionTests {
 		a.free();
 		c.removeFromBroadphase();
 		Assert.False(tree.hasCollision(S("c 0 0 5")));
+
+		// a callback frees an object: its other pair is skipped, the rest are all reported
+		foreach (var cond in new[] { false, true }) {
+			var e = new Obj("E", "c 0 0 1");
+			var f = new Obj("F", "c .5 0 1");
+			var g = new Obj("G", "c 1 0 1");
+			foreach (var o in new[] { e, f, g }) tree.addObject(o);
+			var seen = new List<string>();
+			Action<Obj, Obj> freeF = (p, q) => { seen.Add(p.name_ + q.name_); if (p == f || q == f) f.free(); };
+			if (cond) tree.onCondCollisionsSelf((p, q) => { freeF(p, q); return true; }); else tree.onCollisionsSelf(freeF);
+			Assert.Equal(2, seen.Count);
+			Assert.Single(seen, p => p.Contains('F'));
+			e.free();
+			g.free();
+		}
 	}
 }

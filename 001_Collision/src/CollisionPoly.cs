@@ -601,7 +601,7 @@ namespace Collision
 			{
 				// Summed over edges about pos_. The cross product makes the sign follow the vertex
 				// winding.
-				som += (point.x * (2f * point.x + prev.x) + point.y * (2f * point.y + prev.y)) * Vector2Util.Cross(point, prev);
+				som += (point.x * (point.x + prev.x) + prev.x * prev.x + point.y * (point.y + prev.y) + prev.y * prev.y) * Vector2Util.Cross(point, prev);
 
 				prev = point;
 			}

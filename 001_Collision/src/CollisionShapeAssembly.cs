@@ -147,7 +147,7 @@ namespace Collision {
 			}
 			return false;
 		}
-		private static Vector2 Axis = new Vector2();
+		private Vector2 Axis = new Vector2();
 		private static Vector2 Dist = new Vector2();
 		public override float getOverlap(CollisionShape o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
@@ -181,7 +181,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithPoly(CollisionPoly o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float minOverlap = s.getOverlapWithPoly(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
@@ -196,7 +196,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithRay(CollisionRay o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float minOverlap = s.getOverlapWithRay(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
@@ -211,7 +211,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithTriangle(CollisionTriangle o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float minOverlap = s.getOverlapWithTriangle(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
@@ -226,7 +226,7 @@ namespace Collision {
 		}
 		internal override float getOverlapWithPoint(CollisionPoint o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float minOverlap = s.getOverlapWithPoint(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];

@@ -200,15 +200,16 @@ namespace Collision
 
             updateBroadphase();
 
-            // The count is read once, so pairs added during the callbacks are not visited in this
-            // pass.
-            int n = collisions_.Count;
+            // The pairs are copied first, so pairs added during the callbacks are not visited in
+            // this pass, and pairs of an object a callback removed are skipped.
+            var pairs = collisions_.ToArray();
             
-            for (int i = 0; i < n; ++i)
+            for (int i = 0; i < pairs.Length; ++i)
             {
-                var pair = collisions_[i];
+                var pair = pairs[i];
 
-                callback(pair.f_, pair.s_);
+                if (pair.f_.broadphase_ == this && pair.s_.broadphase_ == this)
+                    callback(pair.f_, pair.s_);
             }
         }
 
@@ -344,13 +345,13 @@ namespace Collision
 
             updateBroadphase();
 
-            int n = collisions_.Count;
+            var pairs = collisions_.ToArray();
 
-            for (int i = 0; i < n; ++i)
+            for (int i = 0; i < pairs.Length; ++i)
             {
-                var pair = collisions_[i];
+                var pair = pairs[i];
 
-                if (callback(pair.f_, pair.s_) == false)
+                if (pair.f_.broadphase_ == this && pair.s_.broadphase_ == this && callback(pair.f_, pair.s_) == false)
                     break;
             }
         }

@@ -429,7 +429,7 @@ namespace Collision {
 		 * This assumes uniform density.
 		 */
 		public override float computeMomentOfInertia() {
-			float a = projAB_.magnitude;
+			float a = projAB_.y - projAB_.x;
 			// b is the length of edge AB.
 			float b = Vector2Util.Dist(pointA_, pointB_);
 			Vector2 v = pointC_ - pointA_;
