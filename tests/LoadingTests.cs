@@ -29,7 +29,6 @@ namespace Tests {
 
 	public struct LoadingTestPoint {
 		internal int x_;
-		public LoadingTestPoint() { x_ = 0; } // ReflectionUtil.CreateDefault finds only a declared constructor
 		static List<Loadable> GetLoadableParams() {
 			return new List<Loadable> { LoadableInt.CreateInstance("X", 0, LoadableUtil.SetVarByNameCallback<LoadingTestPoint, int>("x_")) };
 		}

@@ -219,9 +219,9 @@ public static class ReflectionUtil
 	{
 		ConstructorInfo tConstructor = typeof(T).GetConstructor(BindingFlags.Public | BindingFlags.NonPublic |
 		                                                         BindingFlags.Instance, null, new Type[0], null);
-		// Throws NullReferenceException when T has no parameterless constructor, since
-		// tConstructor is then null.
-		T newInstance = (T) tConstructor.Invoke(null);
+		// A struct with no declared parameterless constructor starts from its default value; a
+		// class without one throws NullReferenceException, since tConstructor is then null.
+		T newInstance = tConstructor == null && typeof(T).IsValueType ? default(T) : (T) tConstructor.Invoke(null);
 		return newInstance;
 	}
 }
