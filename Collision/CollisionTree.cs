@@ -112,11 +112,11 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (query.collidesWith(parent.object_.shape_))
+                    if (query.collidesWith(node.object_.shape_))
                     {
                         // The traversal stack is a shared member, so leftover nodes must be
                         // cleared on any early exit. Otherwise the next query would start with
@@ -131,23 +131,23 @@ namespace Collision
                     // This prunes using squared distances, which avoids a square root. A subtree
                     // is visited only when the query circle strictly overlaps the node's bounding
                     // circle. Touching circles are skipped.
-                    float totalR = query.r_ + parent.child1_.r_;
+                    float totalR = query.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = query.pos_.x - parent.child1_.pos_.x;
-                    float dy = query.pos_.y - parent.child1_.pos_.y;
+                    float dx = query.pos_.x - node.child1_.pos_.x;
+                    float dy = query.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = query.r_ + parent.child2_.r_;
+                    totalR = query.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = query.pos_.x - parent.child2_.pos_.x;
-                    dy = query.pos_.y - parent.child2_.pos_.y;
+                    dx = query.pos_.x - node.child2_.pos_.x;
+                    dy = query.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
 
@@ -164,32 +164,32 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (query.collidesWith(parent.object_.shape_))
-                        callback(parent.object_);
+                    if (query.collidesWith(node.object_.shape_))
+                        callback(node.object_);
                 }
                 else
                 {
-                    float totalR = query.r_ + parent.child1_.r_;
+                    float totalR = query.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = query.pos_.x - parent.child1_.pos_.x;
-                    float dy = query.pos_.y - parent.child1_.pos_.y;
+                    float dx = query.pos_.x - node.child1_.pos_.x;
+                    float dy = query.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = query.r_ + parent.child2_.r_;
+                    totalR = query.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = query.pos_.x - parent.child2_.pos_.x;
-                    dy = query.pos_.y - parent.child2_.pos_.y;
+                    dx = query.pos_.x - node.child2_.pos_.x;
+                    dy = query.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
         }
@@ -225,32 +225,32 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (rhsObj.shape_.collidesWith(parent.object_.shape_))
-                        callback(parent.object_, rhsObj);
+                    if (rhsObj.shape_.collidesWith(node.object_.shape_))
+                        callback(node.object_, rhsObj);
                 }
                 else
                 {
-                    float totalR = rhsObj.shape_.r_ + parent.child1_.r_;
+                    float totalR = rhsObj.shape_.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = rhsObj.shape_.pos_.x - parent.child1_.pos_.x;
-                    float dy = rhsObj.shape_.pos_.y - parent.child1_.pos_.y;
+                    float dx = rhsObj.shape_.pos_.x - node.child1_.pos_.x;
+                    float dy = rhsObj.shape_.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = rhsObj.shape_.r_ + parent.child2_.r_;
+                    totalR = rhsObj.shape_.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = rhsObj.shape_.pos_.x - parent.child2_.pos_.x;
-                    dy = rhsObj.shape_.pos_.y - parent.child2_.pos_.y;
+                    dx = rhsObj.shape_.pos_.x - node.child2_.pos_.x;
+                    dy = rhsObj.shape_.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
         }
@@ -263,32 +263,32 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (lhsObj.shape_.collidesWith(parent.object_.shape_))
-                        callback(lhsObj, parent.object_);
+                    if (lhsObj.shape_.collidesWith(node.object_.shape_))
+                        callback(lhsObj, node.object_);
                 }
                 else
                 {
-                    float totalR = lhsObj.shape_.r_ + parent.child1_.r_;
+                    float totalR = lhsObj.shape_.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = lhsObj.shape_.pos_.x - parent.child1_.pos_.x;
-                    float dy = lhsObj.shape_.pos_.y - parent.child1_.pos_.y;
+                    float dx = lhsObj.shape_.pos_.x - node.child1_.pos_.x;
+                    float dy = lhsObj.shape_.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = lhsObj.shape_.r_ + parent.child2_.r_;
+                    totalR = lhsObj.shape_.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = lhsObj.shape_.pos_.x - parent.child2_.pos_.x;
-                    dy = lhsObj.shape_.pos_.y - parent.child2_.pos_.y;
+                    dx = lhsObj.shape_.pos_.x - node.child2_.pos_.x;
+                    dy = lhsObj.shape_.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
         }
@@ -304,33 +304,33 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (query.collidesWith(parent.object_.shape_))
-                        if (callback(parent.object_) == false)
+                    if (query.collidesWith(node.object_.shape_))
+                        if (callback(node.object_) == false)
                                break;
                 }
                 else
                 {
-                    float totalR = query.r_ + parent.child1_.r_;
+                    float totalR = query.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = query.pos_.x - parent.child1_.pos_.x;
-                    float dy = query.pos_.y - parent.child1_.pos_.y;
+                    float dx = query.pos_.x - node.child1_.pos_.x;
+                    float dy = query.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = query.r_ + parent.child2_.r_;
+                    totalR = query.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = query.pos_.x - parent.child2_.pos_.x;
-                    dy = query.pos_.y - parent.child2_.pos_.y;
+                    dx = query.pos_.x - node.child2_.pos_.x;
+                    dy = query.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
 
@@ -366,12 +366,12 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (rhsObj.shape_.collidesWith(parent.object_.shape_))
-                        if (callback(parent.object_, rhsObj) == false)
+                    if (rhsObj.shape_.collidesWith(node.object_.shape_))
+                        if (callback(node.object_, rhsObj) == false)
                         {
                             openNodes_.Clear();
 
@@ -380,23 +380,23 @@ namespace Collision
                 }
                 else
                 {
-                    float totalR = rhsObj.shape_.r_ + parent.child1_.r_;
+                    float totalR = rhsObj.shape_.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = rhsObj.shape_.pos_.x - parent.child1_.pos_.x;
-                    float dy = rhsObj.shape_.pos_.y - parent.child1_.pos_.y;
+                    float dx = rhsObj.shape_.pos_.x - node.child1_.pos_.x;
+                    float dy = rhsObj.shape_.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = rhsObj.shape_.r_ + parent.child2_.r_;
+                    totalR = rhsObj.shape_.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = rhsObj.shape_.pos_.x - parent.child2_.pos_.x;
-                    dy = rhsObj.shape_.pos_.y - parent.child2_.pos_.y;
+                    dx = rhsObj.shape_.pos_.x - node.child2_.pos_.x;
+                    dy = rhsObj.shape_.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
 
@@ -411,12 +411,12 @@ namespace Collision
 
             while (openNodes_.Count > 0)
             {
-                var parent = openNodes_.Pop();
+                var node = openNodes_.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (lhsObj.shape_.collidesWith(parent.object_.shape_))
-                        if (callback(lhsObj, parent.object_) == false)
+                    if (lhsObj.shape_.collidesWith(node.object_.shape_))
+                        if (callback(lhsObj, node.object_) == false)
                         {
                             openNodes_.Clear();
 
@@ -425,23 +425,23 @@ namespace Collision
                 }
                 else
                 {
-                    float totalR = lhsObj.shape_.r_ + parent.child1_.r_;
+                    float totalR = lhsObj.shape_.r_ + node.child1_.r_;
                     totalR *= totalR;
-                    float dx = lhsObj.shape_.pos_.x - parent.child1_.pos_.x;
-                    float dy = lhsObj.shape_.pos_.y - parent.child1_.pos_.y;
+                    float dx = lhsObj.shape_.pos_.x - node.child1_.pos_.x;
+                    float dy = lhsObj.shape_.pos_.y - node.child1_.pos_.y;
                     float dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child1_);
+                        openNodes_.Push(node.child1_);
 
-                    totalR = lhsObj.shape_.r_ + parent.child2_.r_;
+                    totalR = lhsObj.shape_.r_ + node.child2_.r_;
                     totalR *= totalR;
-                    dx = lhsObj.shape_.pos_.x - parent.child2_.pos_.x;
-                    dy = lhsObj.shape_.pos_.y - parent.child2_.pos_.y;
+                    dx = lhsObj.shape_.pos_.x - node.child2_.pos_.x;
+                    dy = lhsObj.shape_.pos_.y - node.child2_.pos_.y;
                     dist = dx * dx + dy * dy;
 
                     if (dist < totalR)
-                        openNodes_.Push(parent.child2_);
+                        openNodes_.Push(node.child2_);
                 }
             }
 
@@ -716,33 +716,33 @@ namespace Collision
 
             while (openNodes.Count > 0)
             {
-                var parent = openNodes.Pop();
+                var node = openNodes.Pop();
 
-                if (parent.isLeaf_)
+                if (node.isLeaf_)
                 {
-                    if (!(parent.parent_ != null || parent == root_))
+                    if (!(node.parent_ != null || node == root_))
                     {
                     }
 
-                    if (!(parent.pos_ == parent.object_.shape_.pos_ &&
-                             parent.r_ == parent.object_.shape_.r_))
+                    if (!(node.pos_ == node.object_.shape_.pos_ &&
+                             node.r_ == node.object_.shape_.r_))
                     {
                     }
 
-                    if (!(parent.child1_ == null && parent.child2_ == null))
+                    if (!(node.child1_ == null && node.child2_ == null))
                     {
                     }
                 }
                 else
                 {
-                    openNodes.Push(parent.child1_);
-                    openNodes.Push(parent.child2_);
+                    openNodes.Push(node.child1_);
+                    openNodes.Push(node.child2_);
 
-                    if (!(parent.parent_ != null || parent == root_))
+                    if (!(node.parent_ != null || node == root_))
                     {
                     }
 
-                    if (!(parent.contains(parent.child1_) && parent.contains(parent.child2_)))
+                    if (!(node.contains(node.child1_) && node.contains(node.child2_)))
                     {
                     }
                 }
