@@ -151,93 +151,93 @@ namespace Collision {
 		private static Vector2 Dist = new Vector2();
 		public override float getOverlap(CollisionShape o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlap(o,ref outAxis);
+			float maxOverlap = s.getOverlap(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlap(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		internal override float getOverlapWithCircle(CollisionCircle o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlapWithCircle(o,ref outAxis);
+			float maxOverlap = s.getOverlapWithCircle(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlapWithCircle(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		internal override float getOverlapWithPoly(CollisionPoly o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlapWithPoly(o,ref outAxis);
+			float maxOverlap = s.getOverlapWithPoly(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlapWithPoly(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		internal override float getOverlapWithRay(CollisionRay o, ref Vector2 outAxis) {
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlapWithRay(o,ref outAxis);
+			float maxOverlap = s.getOverlapWithRay(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlapWithRay(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		internal override float getOverlapWithTriangle(CollisionTriangle o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlapWithTriangle(o,ref outAxis);
+			float maxOverlap = s.getOverlapWithTriangle(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlapWithTriangle(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		internal override float getOverlapWithPoint(CollisionPoint o, ref Vector2 outAxis){
 			CollisionShape s = shapes_[0];
-			float minOverlap = s.getOverlapWithPoint(o,ref outAxis);
+			float maxOverlap = s.getOverlapWithPoint(o,ref outAxis);
 			int length = shapes_.Count;
 			for(int i = 1; i < length; ++i){
 				s = shapes_[i];
 				float curOverlap = s.getOverlapWithPoint(o,ref Axis);
-				if(curOverlap > minOverlap){
-					minOverlap = curOverlap;
+				if(curOverlap > maxOverlap){
+					maxOverlap = curOverlap;
 					outAxis.x = Axis.x;
 					outAxis.y = Axis.y;
 				}
 			}
-			return minOverlap;
+			return maxOverlap;
 		}
 		public override void rotateRad(float angle) {
 			int length = shapes_.Count;
