@@ -135,16 +135,16 @@ namespace Collision{
 			// and extending it by the absolute value of the projection of
 			// it's direction (dir_) scaled by it's half length (r_).
 			// In this way the SPAn is right, but the shape isn't completely represented.
-			float cross = (pos_.x*axis.x + pos_.y*axis.y);
+			float center = (pos_.x*axis.x + pos_.y*axis.y);
 			// |dir_ . axis| * r_ is the half extent. Example: pos_ (2,1), dir_ (1,0), r_ 2 and
 			// axis (1,0) give the span (0,4).
 			float radial = (dir_.x*axis.x + dir_.y*axis.y);
 			radial *= r_;
 			// Keeps x as the minimum and y as the maximum whatever the sign of the projection.
 			if(radial < 0){
-				return new Vector2(cross+radial, cross-radial);
+				return new Vector2(center+radial, center-radial);
 			}
-			return new Vector2(cross-radial, cross+radial);
+			return new Vector2(center-radial, center+radial);
 		}
 		/// <summary>
 		/// Broad phase compares squared distances to avoid a square root. The test is strict, so
@@ -212,9 +212,9 @@ namespace Collision{
 			rotated.x = axis_.x*cos - axis_.y*sin;
 			rotated.y = axis_.x*sin + axis_.y*cos;
 			axis_ = rotated;
-			float crossTotal = (Vector2Util.Dot(pos_,axis_));
-			span_.x = crossTotal;
-			span_.y = crossTotal;
+			float proj = (Vector2Util.Dot(pos_,axis_));
+			span_.x = proj;
+			span_.y = proj;
 		}
 		public override void setScale(float scale){
 			// The ratio is relative to the current scale_. A scale_ of zero makes it infinite or
@@ -231,9 +231,9 @@ namespace Collision{
 		public override void moveTo(Vector2 pos){
 			pos_ = pos;
 			// span_ depends on pos_, so it must follow every move.
-			float crossTotal = (Vector2Util.Dot(pos_,axis_));
-			span_.x = crossTotal;
-			span_.y = crossTotal;
+			float proj = (Vector2Util.Dot(pos_,axis_));
+			span_.x = proj;
+			span_.y = proj;
 		}
 		/// <summary>
 		/// Built from the local endpoints, offset by pos_ into world space.
