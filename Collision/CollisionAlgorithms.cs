@@ -467,9 +467,7 @@ namespace Collision
 			outAxis.Normalize();
 
 			float minDist = lhs.r_ + rhs.r_;
-			float ret = minDist - dist;
-
-			return ret;
+			return minDist - dist;
 		}
 
 		/// <summary>
@@ -585,8 +583,7 @@ namespace Collision
 			float dist = outAxis.magnitude;
 			outAxis.Normalize();
 
-			float ret = lhs.r_ - dist;
-			return ret;
+			return lhs.r_ - dist;
 		}
 
 		/// <summary>
