@@ -103,7 +103,7 @@ namespace Collision {
 			parameters.Add(LoadableVector2.CreateInstance("PointB", Vector2Util.ZERO, LoadableUtil.SetVarByNameCallback<CollisionTriangle, Vector2>("pointB_")));
 			// PointC triggers a full reset using the already loaded A and B, so it must stay after
 			// them in this list.
-			parameters.Add(LoadableVector2.CreateInstance("PointC", Vector2Util.ZERO, new Action<object, Vector2>(SetLastPoint)));
+			parameters.Add(LoadableVector2.CreateInstance("PointC", Vector2Util.ZERO, SetLastPoint));
 
 			return parameters;
 		}
