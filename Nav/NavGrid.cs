@@ -581,7 +581,7 @@ public class NavGrid
                     NavGridCellPathInfo pathInfo = node.pathInfos_[layer];
                     // 700000 is the cutoff used for "unreachable". Real costs are expected to stay
                     // below it, while float.MaxValue marks cells the relaxation never reached.
-                    if (pathInfo.g_ > 700000f)
+                    if (pathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                     {
                         walled = true;
                         break;
@@ -616,7 +616,7 @@ public class NavGrid
             return true;
 
         NavGridCellPathInfo pathInfo = cell.pathInfos_[currentGoal];
-        return pathInfo.g_ >= 700000f;
+        return pathInfo.g_ >= NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE;
     }
 
     /// <summary>
@@ -656,7 +656,7 @@ public class NavGrid
                 for (int layer = 0; layer < layers_; layer++)
                 {
                     NavGridCellPathInfo pathInfo = node.pathInfos_[layer];
-                    if (pathInfo.g_ > 700000f)
+                    if (pathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                     {
                         walled = true;
                         break;
@@ -1109,7 +1109,7 @@ public class NavGrid
         NavGridCell cell = getCell(start);
 
         // 1000 is the weight threshold treated as an obstacle for line tests.
-        if (cell.weight_ >= 1000f)
+        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
         {
             return true;
         }
@@ -1118,7 +1118,7 @@ public class NavGrid
         // this returns false here.
         if (xTemp == 0 && yTemp == 0)
         {
-            return cell.weight_ >= 1000f;
+            return cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT;
         }
 
         NavGridCell stop = getCell(end);
@@ -1133,7 +1133,7 @@ public class NavGrid
                 do
                 {
                     cell = cell.up_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1144,7 +1144,7 @@ public class NavGrid
                 do
                 {
                     cell = cell.down_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1158,7 +1158,7 @@ public class NavGrid
                 do
                 {
                     cell = cell.left_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1169,7 +1169,7 @@ public class NavGrid
                 do
                 {
                     cell = cell.right_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1222,7 +1222,7 @@ public class NavGrid
                             cellEdgeY -= cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1253,7 +1253,7 @@ public class NavGrid
                             cellEdgeY += cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                             
@@ -1288,7 +1288,7 @@ public class NavGrid
                             cellEdgeY -= cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1319,7 +1319,7 @@ public class NavGrid
                             cellEdgeY += cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
