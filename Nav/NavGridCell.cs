@@ -47,10 +47,10 @@ namespace Nav {
       this.isTeleportLinkStart_ = false;
       // Base weight is just under 1 and unique per cell; updateCellWeight recomputes it with the
       // same formula, so keep them in step.
-      this.weight_ = 1 - row * ROW_DELTA - col * COL_DELTA;
+      this.weight_ = DEFAULT_WEIGHT - row * ROW_DELTA - col * COL_DELTA;
       // Diagonal weight is the move weight times sqrt(1/2), e.g. 1 gives about 0.707.
       this.diagWeight_ = weight_ * DIAG_MULTIPLYER;
-      this.weightModifier_ = 1;
+      this.weightModifier_ = DEFAULT_WEIGHT_MODIFIER;
       this.moveWeight_ = weight_;
     }
 
@@ -140,8 +140,8 @@ namespace Nav {
 
     /** Update the weights */
     internal void updateCellWeight() {
-      weight_ = 1 - row_ * ROW_DELTA - col_ * COL_DELTA;
-      weightModifier_ = 1;
+      weight_ = DEFAULT_WEIGHT - row_ * ROW_DELTA - col_ * COL_DELTA;
+      weightModifier_ = DEFAULT_WEIGHT_MODIFIER;
 
       int size = attachedObjRefs_.Count;
       for (int i = 0; i < size; ++i) {

@@ -13,7 +13,7 @@ namespace Nav {
     }
 
     /** Constructor */
-    public NavGridCellObjectArea(NavGrid grid, Vector2 pos, NavGridCellObjectAreaType area) : this(grid, pos, area, 0, 1) {
+    public NavGridCellObjectArea(NavGrid grid, Vector2 pos, NavGridCellObjectAreaType area) : this(grid, pos, area, DEFAULT_WEIGHT, DEFAULT_WEIGHT_MODIFIER) {
     }
 
     /** Constructor */

@@ -14,7 +14,7 @@ namespace Nav {
     }
 
     /** Constructor (does a copy) */
-    public NavGridCellObjectShape(NavGrid grid, CollisionShape shape) : this(grid, shape, 0, 1) {
+    public NavGridCellObjectShape(NavGrid grid, CollisionShape shape) : this(grid, shape, NavGridCellObject.DEFAULT_WEIGHT, NavGridCellObject.DEFAULT_WEIGHT_MODIFIER) {
     }
 
     /** Constructor (does a copy) */
