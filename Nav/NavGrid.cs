@@ -230,9 +230,9 @@ public class NavGrid
         }
 
         // add a new path info for this goal
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             node.pathInfos_.Add(new NavGridCellPathInfo());
         }
 
@@ -270,9 +270,9 @@ public class NavGrid
         goals_.RemoveAt(layer);
 
         // pop a path info
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             ListUtil.Pop(node.pathInfos_);
         }
 
@@ -571,9 +571,9 @@ public class NavGrid
 
         bool walled = false;
 
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             if (node.noWallObjs_.next_ != node.noWallObjs_)
             {
                 for (int layer = 0; layer < layers_; layer++)
@@ -648,9 +648,9 @@ public class NavGrid
 
         bool walled = false;
 
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             if (node.noWallObjs_.next_ != node.noWallObjs_)
             {
                 for (int layer = 0; layer < layers_; layer++)
