@@ -59,18 +59,18 @@ public class NavGrid
         cellExtents_.y = cellExtents_.x;
         cellShape_ = new CollisionPoly(Vector2Util.ZERO, cellExtents_);
         
-        // tempPos is the minimum corner of the grid. Example: 4 columns of size 2 around x=0 give
+        // minCorner is the minimum corner of the grid. Example: 4 columns of size 2 around x=0 give
         // a minimum of -4 and cell centres at -3, -1, 1 and 3.
-        Vector2 tempPos = new Vector2(centerPos.x - colCount * halfSize_, centerPos.y - rowCount * halfSize_);
+        Vector2 minCorner = new Vector2(centerPos.x - colCount * halfSize_, centerPos.y - rowCount * halfSize_);
 
         // set dims
         center_.x = centerPos.x;
         center_.y = centerPos.y;
-        minPosX_ = tempPos.x + halfSize_;
-        minPosY_ = tempPos.y + halfSize_;
+        minPosX_ = minCorner.x + halfSize_;
+        minPosY_ = minCorner.y + halfSize_;
         layers_ = 0;
 
-        dims_.reset(tempPos.x, tempPos.x + cellSize * colCount, tempPos.y, tempPos.y + cellSize * rowCount);
+        dims_.reset(minCorner.x, minCorner.x + cellSize * colCount, minCorner.y, minCorner.y + cellSize * rowCount);
         
         // The clamping box is shrunk a thousandth of a cell so a clamped position never lands on the
         // far boundary. A position exactly on that boundary would floor to a row or column outside
