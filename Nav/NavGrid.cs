@@ -1103,8 +1103,8 @@ public class NavGrid
     /// </summary>
     public bool hitObstacle(Vector2 start, Vector2 end)
     {
-        float xTemp = end.x - start.x;
-        float yTemp = end.y - start.y;
+        float diffX = end.x - start.x;
+        float diffY = end.y - start.y;
 
         NavGridCell cell = getCell(start);
 
@@ -1116,7 +1116,7 @@ public class NavGrid
 
         // A zero-length segment only tests the start cell, which has already been tested above, so
         // this returns false here.
-        if (xTemp == 0 && yTemp == 0)
+        if (diffX == 0 && diffY == 0)
         {
             return cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT;
         }
@@ -1126,9 +1126,9 @@ public class NavGrid
 
         // Axis-aligned segments are walked straight along the neighbour links. Lower y is reached
         // through up_, because rows are numbered from minPosY_ upward and up_ is the previous row.
-        if (xTemp == 0)
+        if (diffX == 0)
         {
-            if (yTemp < 0)
+            if (diffY < 0)
             {
                 do
                 {
@@ -1151,9 +1151,9 @@ public class NavGrid
                 } while (cell != stop);
             }
         }
-        else if (yTemp == 0)
+        else if (diffY == 0)
         {
-            if (xTemp < 0)
+            if (diffX < 0)
             {
                 do
                 {
@@ -1187,9 +1187,9 @@ public class NavGrid
             float yOverX;
             float xOverY;
 
-            if (xTemp < 0)
+            if (diffX < 0)
             {
-                if (yTemp < 0)
+                if (diffY < 0)
                 {
                     cellEdgeX = cell.pos_.x - halfSize_;
                     cellEdgeY = cell.pos_.y - halfSize_;
@@ -1201,8 +1201,8 @@ public class NavGrid
                         // decides which edge the line crosses first. Example: start (0.2, 0.5),
                         // end (-1.8, -0.5), next edges x=0 and y=0 give 0.1 and 0.5, so the walk
                         // steps left first.
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         // On a tie (the line passes exactly through a corner) the walk takes the
                         // vertical step, so the diagonal neighbour is reached in two steps rather
@@ -1211,13 +1211,13 @@ public class NavGrid
                         {
                             cell = cell.left_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX -= cellSize_;
                         }
                         else
                         {
                             cell = cell.up_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY -= cellSize_;
                         }
@@ -1235,20 +1235,20 @@ public class NavGrid
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.left_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX -= cellSize_;
                         }
                         else
                         {
                             cell = cell.down_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY += cellSize_;
                         }
@@ -1263,27 +1263,27 @@ public class NavGrid
             }
             else
             {
-                if (yTemp < 0)
+                if (diffY < 0)
                 {
                     cellEdgeX = cell.pos_.x + halfSize_;
                     cellEdgeY = cell.pos_.y - halfSize_;
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.right_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX += cellSize_;
                         }
                         else
                         {
                             cell = cell.up_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY -= cellSize_;
                         }
@@ -1301,20 +1301,20 @@ public class NavGrid
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.right_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX += cellSize_;
                         }
                         else
                         {
                             cell = cell.down_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY += cellSize_;
                         }
