@@ -199,8 +199,7 @@ public class NavGrid
 
     public NavGridNoWallObject createNoWallObject(Vector2 pos)
     {
-        NavGridNoWallObject obj = new NavGridNoWallObject(pos, this);
-        return obj;
+        return new NavGridNoWallObject(pos, this);
     }
 
     /// <summary>
@@ -380,8 +379,7 @@ public class NavGrid
             return null;
         else
         {
-            NavGridCell cell = cells_[index];
-            return cell;
+            return cells_[index];
         }
     }
 
@@ -393,8 +391,7 @@ public class NavGrid
             return null;
         else
         {
-            NavGridCell cell = cells_[index];
-            return cell;
+            return cells_[index];
         }
     }
 
@@ -410,9 +407,7 @@ public class NavGrid
 
     public NavGridCell getGoalCell(int goalIndex)
     {
-        NavGridGoalObject goalObject = goals_[goalIndex];
-
-        return goalObject.cell_;
+        return goals_[goalIndex].cell_;
     }
 
     public List<NavGridCell> getGoalCells()
