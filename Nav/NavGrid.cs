@@ -59,18 +59,18 @@ public class NavGrid
         cellExtents_.y = cellExtents_.x;
         cellShape_ = new CollisionPoly(Vector2Util.ZERO, cellExtents_);
         
-        // tempPos is the minimum corner of the grid. Example: 4 columns of size 2 around x=0 give
+        // minCorner is the minimum corner of the grid. Example: 4 columns of size 2 around x=0 give
         // a minimum of -4 and cell centres at -3, -1, 1 and 3.
-        Vector2 tempPos = new Vector2(centerPos.x - colCount * halfSize_, centerPos.y - rowCount * halfSize_);
+        Vector2 minCorner = new Vector2(centerPos.x - colCount * halfSize_, centerPos.y - rowCount * halfSize_);
 
         // set dims
         center_.x = centerPos.x;
         center_.y = centerPos.y;
-        minPosX_ = tempPos.x + halfSize_;
-        minPosY_ = tempPos.y + halfSize_;
+        minPosX_ = minCorner.x + halfSize_;
+        minPosY_ = minCorner.y + halfSize_;
         layers_ = 0;
 
-        dims_.reset(tempPos.x, tempPos.x + cellSize * colCount, tempPos.y, tempPos.y + cellSize * rowCount);
+        dims_.reset(minCorner.x, minCorner.x + cellSize * colCount, minCorner.y, minCorner.y + cellSize * rowCount);
         
         // The clamping box is shrunk a thousandth of a cell so a clamped position never lands on the
         // far boundary. A position exactly on that boundary would floor to a row or column outside
@@ -199,8 +199,7 @@ public class NavGrid
 
     public NavGridNoWallObject createNoWallObject(Vector2 pos)
     {
-        NavGridNoWallObject obj = new NavGridNoWallObject(pos, this);
-        return obj;
+        return new NavGridNoWallObject(pos, this);
     }
 
     /// <summary>
@@ -230,9 +229,9 @@ public class NavGrid
         }
 
         // add a new path info for this goal
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             node.pathInfos_.Add(new NavGridCellPathInfo());
         }
 
@@ -270,9 +269,9 @@ public class NavGrid
         goals_.RemoveAt(layer);
 
         // pop a path info
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             ListUtil.Pop(node.pathInfos_);
         }
 
@@ -380,8 +379,7 @@ public class NavGrid
             return null;
         else
         {
-            NavGridCell cell = cells_[index];
-            return cell;
+            return cells_[index];
         }
     }
 
@@ -393,8 +391,7 @@ public class NavGrid
             return null;
         else
         {
-            NavGridCell cell = cells_[index];
-            return cell;
+            return cells_[index];
         }
     }
 
@@ -410,9 +407,7 @@ public class NavGrid
 
     public NavGridCell getGoalCell(int goalIndex)
     {
-        NavGridGoalObject goalObject = goals_[goalIndex];
-
-        return goalObject.cell_;
+        return goals_[goalIndex].cell_;
     }
 
     public List<NavGridCell> getGoalCells()
@@ -571,9 +566,9 @@ public class NavGrid
 
         bool walled = false;
 
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             if (node.noWallObjs_.next_ != node.noWallObjs_)
             {
                 for (int layer = 0; layer < layers_; layer++)
@@ -581,7 +576,7 @@ public class NavGrid
                     NavGridCellPathInfo pathInfo = node.pathInfos_[layer];
                     // 700000 is the cutoff used for "unreachable". Real costs are expected to stay
                     // below it, while float.MaxValue marks cells the relaxation never reached.
-                    if (pathInfo.g_ > 700000f)
+                    if (pathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                     {
                         walled = true;
                         break;
@@ -616,7 +611,7 @@ public class NavGrid
             return true;
 
         NavGridCellPathInfo pathInfo = cell.pathInfos_[currentGoal];
-        return pathInfo.g_ >= 700000f;
+        return pathInfo.g_ >= NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE;
     }
 
     /// <summary>
@@ -648,15 +643,15 @@ public class NavGrid
 
         bool walled = false;
 
-        for (int row = 0; row < cellCount_; row++)
+        for (int i = 0; i < cellCount_; i++)
         {
-            NavGridCell node = cells_[row];
+            NavGridCell node = cells_[i];
             if (node.noWallObjs_.next_ != node.noWallObjs_)
             {
                 for (int layer = 0; layer < layers_; layer++)
                 {
                     NavGridCellPathInfo pathInfo = node.pathInfos_[layer];
-                    if (pathInfo.g_ > 700000f)
+                    if (pathInfo.g_ > NavGridCellPathInfo.MIN_WALLED_OFF_G_VALUE)
                     {
                         walled = true;
                         break;
@@ -1103,22 +1098,22 @@ public class NavGrid
     /// </summary>
     public bool hitObstacle(Vector2 start, Vector2 end)
     {
-        float xTemp = end.x - start.x;
-        float yTemp = end.y - start.y;
+        float diffX = end.x - start.x;
+        float diffY = end.y - start.y;
 
         NavGridCell cell = getCell(start);
 
         // 1000 is the weight threshold treated as an obstacle for line tests.
-        if (cell.weight_ >= 1000f)
+        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
         {
             return true;
         }
 
         // A zero-length segment only tests the start cell, which has already been tested above, so
         // this returns false here.
-        if (xTemp == 0 && yTemp == 0)
+        if (diffX == 0 && diffY == 0)
         {
-            return cell.weight_ >= 1000f;
+            return cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT;
         }
 
         NavGridCell stop = getCell(end);
@@ -1126,14 +1121,14 @@ public class NavGrid
 
         // Axis-aligned segments are walked straight along the neighbour links. Lower y is reached
         // through up_, because rows are numbered from minPosY_ upward and up_ is the previous row.
-        if (xTemp == 0)
+        if (diffX == 0)
         {
-            if (yTemp < 0)
+            if (diffY < 0)
             {
                 do
                 {
                     cell = cell.up_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1144,21 +1139,21 @@ public class NavGrid
                 do
                 {
                     cell = cell.down_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
                 } while (cell != stop);
             }
         }
-        else if (yTemp == 0)
+        else if (diffY == 0)
         {
-            if (xTemp < 0)
+            if (diffX < 0)
             {
                 do
                 {
                     cell = cell.left_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1169,7 +1164,7 @@ public class NavGrid
                 do
                 {
                     cell = cell.right_;
-                    if (cell.weight_ >= 1000f)
+                    if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                     {
                         return true;
                     }
@@ -1187,9 +1182,9 @@ public class NavGrid
             float yOverX;
             float xOverY;
 
-            if (xTemp < 0)
+            if (diffX < 0)
             {
-                if (yTemp < 0)
+                if (diffY < 0)
                 {
                     cellEdgeX = cell.pos_.x - halfSize_;
                     cellEdgeY = cell.pos_.y - halfSize_;
@@ -1201,8 +1196,8 @@ public class NavGrid
                         // decides which edge the line crosses first. Example: start (0.2, 0.5),
                         // end (-1.8, -0.5), next edges x=0 and y=0 give 0.1 and 0.5, so the walk
                         // steps left first.
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         // On a tie (the line passes exactly through a corner) the walk takes the
                         // vertical step, so the diagonal neighbour is reached in two steps rather
@@ -1211,18 +1206,18 @@ public class NavGrid
                         {
                             cell = cell.left_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX -= cellSize_;
                         }
                         else
                         {
                             cell = cell.up_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY -= cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1235,25 +1230,25 @@ public class NavGrid
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.left_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX -= cellSize_;
                         }
                         else
                         {
                             cell = cell.down_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY += cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                             
@@ -1263,32 +1258,32 @@ public class NavGrid
             }
             else
             {
-                if (yTemp < 0)
+                if (diffY < 0)
                 {
                     cellEdgeX = cell.pos_.x + halfSize_;
                     cellEdgeY = cell.pos_.y - halfSize_;
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.right_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX += cellSize_;
                         }
                         else
                         {
                             cell = cell.up_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY -= cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
@@ -1301,25 +1296,25 @@ public class NavGrid
 
                     do
                     {
-                        yOverX = (cellEdgeX - lastIntersection.x) / xTemp;
-                        xOverY = (cellEdgeY - lastIntersection.y) / yTemp;
+                        yOverX = (cellEdgeX - lastIntersection.x) / diffX;
+                        xOverY = (cellEdgeY - lastIntersection.y) / diffY;
 
                         if (yOverX < xOverY)
                         {
                             cell = cell.right_;
                             lastIntersection.x = cellEdgeX;
-                            lastIntersection.y += yOverX * yTemp;
+                            lastIntersection.y += yOverX * diffY;
                             cellEdgeX += cellSize_;
                         }
                         else
                         {
                             cell = cell.down_;
-                            lastIntersection.x += xOverY * xTemp;
+                            lastIntersection.x += xOverY * diffX;
                             lastIntersection.y = cellEdgeY;
                             cellEdgeY += cellSize_;
                         }
 
-                        if (cell.weight_ >= 1000f)
+                        if (cell.weight_ >= NavGridCellObject.OBSTACLE_WEIGHT)
                         {
                             return true;
                         }
