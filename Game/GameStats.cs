@@ -47,27 +47,27 @@ namespace Game
         {
             // Unsigned arithmetic is cast to int only after summing, so very large counts wrap
             // before the cast.
-            int minionScore = (int)(minions * MINION_SCORE + leaders * LEADER_SCORE + bosses * BOSS_SCORE);
+            int killScore = (int)(minions * MINION_SCORE + leaders * LEADER_SCORE + bosses * BOSS_SCORE);
             float timeMult = 1f + timeSaved/100f;
-            float multiplier = minionScore * timeMult;
+            float scaledScore = killScore * timeMult;
             if(shieldsLost == 0)
             {
-                multiplier *= NO_HIT_MULT;
+                scaledScore *= NO_HIT_MULT;
             }
             else if(shieldsLost == 1)
             {
-                multiplier *= ONE_HIT_MULT;
+                scaledScore *= ONE_HIT_MULT;
             }
             else if(shieldsLost < 5)
             {
-                multiplier *= FEW_HITS_MULT;
+                scaledScore *= FEW_HITS_MULT;
             }
             else
             {
-                multiplier *= MANY_HITS_MULT;
+                scaledScore *= MANY_HITS_MULT;
             }
 
-            int score = Mathf.FloorToInt(multiplier);
+            int score = Mathf.FloorToInt(scaledScore);
 
             return score;
         }
