@@ -302,19 +302,19 @@ namespace Game
 
         public List<Description> getDescriptions()
         {
-            List<Description> gameStats = new List<Description>();
+            List<Description> descriptions = new List<Description>();
 
-            gameStats.Add(new Description(DescriptionType.MINIONS_STOPPED, (minionsKilled_*MINION_SCORE).ToString()));
-            gameStats.Add(new Description(DescriptionType.LEADERS_STOPPED, (leadersKilled_ * LEADER_SCORE).ToString()));
-            gameStats.Add(new Description(DescriptionType.BOSSES_STOPPED, (bossesKilled_ * BOSS_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.MINIONS_STOPPED, (minionsKilled_*MINION_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.LEADERS_STOPPED, (leadersKilled_ * LEADER_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.BOSSES_STOPPED, (bossesKilled_ * BOSS_SCORE).ToString()));
 
-            gameStats.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + getTimeMultiplier()));
-            gameStats.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + getShieldMultiplier()));
+            descriptions.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + getTimeMultiplier()));
+            descriptions.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + getShieldMultiplier()));
 
             int score = getScore();
-            gameStats.Add(new Description(DescriptionType.SCORE, score.ToString()));
+            descriptions.Add(new Description(DescriptionType.SCORE, score.ToString()));
 
-            return gameStats;
+            return descriptions;
         }
 
         public System.Object Clone()
