@@ -171,8 +171,8 @@ namespace Game
                 }
                 if (prevTimeSinceOver < GAME_OVER_DELAY && timeSinceOver_ >= GAME_OVER_DELAY)
                 {
-                    EventGameEnd evt2 = new EventGameEnd();
-                    broadcastEvent(evt2);
+                    EventGameEnd evt = new EventGameEnd();
+                    broadcastEvent(evt);
                 }
 
                 // Kills remaining creatures one per 0.05 seconds; a long frame catches up with
@@ -259,11 +259,11 @@ namespace Game
             List<Action<GameEvent>> eventList = eventListeners_[eventType.val_];
 
             // Get a clone of the list so that any call site that removes their callback doesn't break the enumerator
-            List<Action<GameEvent>> eventList2 = new List<Action<GameEvent>>(eventList);
-            int count = eventList2.Count;
+            List<Action<GameEvent>> eventListCopy = new List<Action<GameEvent>>(eventList);
+            int count = eventListCopy.Count;
             for (int i = 0; i < count; ++i)
             {
-                Action<GameEvent> action = eventList2[i];
+                Action<GameEvent> action = eventListCopy[i];
                 action(evt);
             }
         }
