@@ -47,27 +47,27 @@ namespace Game
         {
             // Unsigned arithmetic is cast to int only after summing, so very large counts wrap
             // before the cast.
-            int minionScore = (int)(minions * MINION_SCORE + leaders * LEADER_SCORE + bosses * BOSS_SCORE);
+            int killScore = (int)(minions * MINION_SCORE + leaders * LEADER_SCORE + bosses * BOSS_SCORE);
             float timeMult = 1f + timeSaved/100f;
-            float multiplier = minionScore * timeMult;
+            float scaledScore = killScore * timeMult;
             if(shieldsLost == 0)
             {
-                multiplier *= NO_HIT_MULT;
+                scaledScore *= NO_HIT_MULT;
             }
             else if(shieldsLost == 1)
             {
-                multiplier *= ONE_HIT_MULT;
+                scaledScore *= ONE_HIT_MULT;
             }
             else if(shieldsLost < 5)
             {
-                multiplier *= FEW_HITS_MULT;
+                scaledScore *= FEW_HITS_MULT;
             }
             else
             {
-                multiplier *= MANY_HITS_MULT;
+                scaledScore *= MANY_HITS_MULT;
             }
 
-            int score = Mathf.FloorToInt(multiplier);
+            int score = Mathf.FloorToInt(scaledScore);
 
             return score;
         }
@@ -302,19 +302,19 @@ namespace Game
 
         public List<Description> getDescriptions()
         {
-            List<Description> gameStats = new List<Description>();
+            List<Description> descriptions = new List<Description>();
 
-            gameStats.Add(new Description(DescriptionType.MINIONS_STOPPED, (minionsKilled_*MINION_SCORE).ToString()));
-            gameStats.Add(new Description(DescriptionType.LEADERS_STOPPED, (leadersKilled_ * LEADER_SCORE).ToString()));
-            gameStats.Add(new Description(DescriptionType.BOSSES_STOPPED, (bossesKilled_ * BOSS_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.MINIONS_STOPPED, (minionsKilled_*MINION_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.LEADERS_STOPPED, (leadersKilled_ * LEADER_SCORE).ToString()));
+            descriptions.Add(new Description(DescriptionType.BOSSES_STOPPED, (bossesKilled_ * BOSS_SCORE).ToString()));
 
-            gameStats.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + getTimeMultiplier()));
-            gameStats.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + getShieldMultiplier()));
+            descriptions.Add(new Description(DescriptionType.TIME_MULTIPLIER, "x " + getTimeMultiplier()));
+            descriptions.Add(new Description(DescriptionType.SHIELD_MULTIPLIER, "x " + getShieldMultiplier()));
 
             int score = getScore();
-            gameStats.Add(new Description(DescriptionType.SCORE, score.ToString()));
+            descriptions.Add(new Description(DescriptionType.SCORE, score.ToString()));
 
-            return gameStats;
+            return descriptions;
         }
 
         public System.Object Clone()
