@@ -316,7 +316,7 @@ namespace Input
 			
 			processActionMap();
 			
-			if(data == (string)null)
+			if(data == null)
 			{
 				// A live listener object is created only when no log is given. During replay,
 				// input comes only from imported records, and updateMousePosition skips reading
@@ -358,7 +358,7 @@ namespace Input
 		{
 			TextAsset res = Resources.Load<TextAsset>("Data/actions");
 			
-			if(res.text != (string)null)
+			if(res.text != null)
 			{
 				XmlDocument xml = new XmlDocument();
 	            xml.LoadXml(res.text);
@@ -771,7 +771,7 @@ namespace Input
 		
 		private void updateMousePosition()
 		{
-			if(listenerGameObj_ != (GameObject)null)
+			if(listenerGameObj_ != null)
 			{
 				Vector2 newMousePos = mapPositionToDefaultDims(UnityEngine.Input.mousePosition);
 				if(newMousePos != mousePos_)
