@@ -278,7 +278,7 @@ namespace Input
 			list.Add(271);
 			
 			list = actionMap_[InputAction.SPACE];
-			list.Add(32);
+			list.Add((int)KeyCode.Space);
 			
 			list = actionMap_[InputAction.ESCAPE];
 			list.Add(27);
