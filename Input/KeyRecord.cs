@@ -71,12 +71,12 @@ namespace Input {
         public static KeyRecord FromString(string data) {
             // A string with fewer than three fields throws IndexOutOfRangeException. A field that
             // is not a number throws from int.Parse.
-            string[] tuple4 = data.Split(DELIMITER);
-            string temp = tuple4[0];
+            string[] tuple3 = data.Split(DELIMITER);
+            string temp = tuple3[0];
             int stamp = int.Parse(temp);
-            temp = tuple4[1];
+            temp = tuple3[1];
             int key = int.Parse(temp);
-            temp = tuple4[2];
+            temp = tuple3[2];
             
             // Only "u" maps to UP. Every other code is read back as DOWN, so PRESSED and RELEASED
             // do not survive a round trip.

@@ -60,10 +60,10 @@ namespace Input {
         public static WheelRecord FromString(string data) {
             // Only the first two fields are read. If Vector2Util's text contained ':', the split
             // would cut it and Parse would get only part of it.
-            string[] tuple3 = data.Split(DELIMITER);
-            string temp = tuple3[0];
+            string[] tuple2 = data.Split(DELIMITER);
+            string temp = tuple2[0];
             int stamp = int.Parse(temp);
-            temp = tuple3[1];
+            temp = tuple2[1];
             Vector2 wheelRatio = Math.Vector2Util.Parse(temp);
             return new WheelRecord(wheelRatio, stamp);
         }
