@@ -42,10 +42,10 @@ namespace Sound {
 			LoadableSoundObj loader = new LoadableSoundObj();
 			loader.param_ = new SoundObj();
 			loader.setName((string)data["N"]);
-			string enumName = (string)data["P"];
+			string assetPath = (string)data["P"];
 			// An empty path leaves snd_ null, which makes isLoaded false.
-			if (enumName != "") {
-				loader.param_.snd_ = EditorUtilWrapper.LoadAssetAtPath<UnityEngine.AudioClip>(enumName);
+			if (assetPath != "") {
+				loader.param_.snd_ = EditorUtilWrapper.LoadAssetAtPath<UnityEngine.AudioClip>(assetPath);
 			}
 			
 			return loader;
