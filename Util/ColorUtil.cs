@@ -153,10 +153,10 @@ public static class ColorUtil {
 	public static Color CreateColor(uint argbVal) {
 		// Each byte maps into [0, 1] by dividing by 255; for example, 0xFF7F0000 gives r = 127/255
 		// ≈ 0.498 and a = 1.
-		float a =  (float)((argbVal&0xff000000)>>24);
-		float r =  (float)((argbVal&0xff0000)>>16);
-		float g =  (float)((argbVal&0xff00)>>8);
-		float b =  (float)(argbVal&0xff);
+		float a =  (float)((argbVal&ALPHA_COMPONENT)>>24);
+		float r =  (float)((argbVal&RED_COMPONENT)>>16);
+		float g =  (float)((argbVal&GREEN_COMPONENT)>>8);
+		float b =  (float)(argbVal&BLUE_COMPONENT);
 		return new Color(r/255, g/255, b/255, a/255);
 	}
 
