@@ -34,7 +34,7 @@ public static class ColorUtil {
 	}
 	
 	public static Color WHITE {
-		get { return CreateColor((UInt32)0xFFFFFFFF); }
+		get { return CreateColor(0xFFFFFFFF); }
 	}
 
 	public static Color BLACK {
@@ -289,20 +289,18 @@ public static class ColorUtil {
 		r = (uint)((float)r*alpha);
 		g = (uint)((float)g*alpha);
 		b = (uint)((float)b*alpha);
-		uint val = ALPHA_COMPONENT|(r<<16)|(g<<8)|b;
-		return val;
+		return ALPHA_COMPONENT|(r<<16)|(g<<8)|b;
 	}
 
 	/// <summary>
 	/// PreMultiply the color by alpha as a Color
 	/// </summary>
 	public static Color PreMultiplyAlpha(Color colorVal, float alpha) {
-		Color result = new Color(
+		return new Color(
 			colorVal.r*alpha,
 			colorVal.g*alpha,
 			colorVal.b*alpha,
 			1f);
-		return result;
 	}
 
 	/// <summary>
@@ -332,8 +330,7 @@ public static class ColorUtil {
 			uint g = (uint)((float)g1*ratioInv+(float)g2*ratio);
 			uint b = (uint)((float)b1*ratioInv+(float)b2*ratio);
 			
-			uint result = (uint)((a<<24)|(r<<16)|(g<<8)|b);
-			return result;
+			return (a<<24)|(r<<16)|(g<<8)|b;
 		}
 	}
 	
