@@ -80,11 +80,11 @@ public class CustomEnum<T> where T : CustomEnum<T> {
 	}
 
 	public static implicit operator int(CustomEnum<T> enumObj) {
-		return (int)enumObj.val_;
+		return enumObj.val_;
 	}
 
 	public static implicit operator CustomEnum<T>(int i) {
-		return (CustomEnum<T>)Typecaster[i];
+		return Typecaster[i];
 	}
 
 	public static implicit operator T(CustomEnum<T> enumObj) {

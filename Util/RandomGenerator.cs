@@ -217,7 +217,7 @@ public class RandomGenerator {
 	public float randFloatBetween(float minValue, float maxValue){
 		Debug.Assert(maxValue >= minValue, "maxValue must always be larger or equal to minValue");
 
-		return (float)(minValue + randFloat()*(maxValue-minValue));
+		return minValue + randFloat()*(maxValue-minValue);
 	}
 }
 

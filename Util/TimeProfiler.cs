@@ -39,11 +39,11 @@ namespace Util
             {
                 // Percent is the gap over the faster time: 1.0 vs 1.5 gives 50%. A faster time of
                 // 0 divides by zero, and an unknown timer counts as -1.
-                return timer1 + " (" + time1 + ") was " + (int)((double)(time2 - time1) / time1 * 100) + "% faster than " + timer2 + " (" + time2 + ")";
+                return timer1 + " (" + time1 + ") was " + (int)((time2 - time1) / time1 * 100) + "% faster than " + timer2 + " (" + time2 + ")";
             }
             else if (time2 < time1)
             {
-                return timer2 + " (" + time2 + ") was " + (int)((double)(time1 - time2) / time2 * 100) + "% faster than " + timer1 + " (" + time1 + ")";
+                return timer2 + " (" + time2 + ") was " + (int)((time1 - time2) / time2 * 100) + "% faster than " + timer1 + " (" + time1 + ")";
             }
             else
             {

@@ -124,7 +124,7 @@ public class TimeWatch
         // With timesCalled_ at 0 this is 0/0, which gives NaN.
         double avgtime = difference_ / timesCalled_;
         string avgstring = avgtime.ToString(TIME_PRECISION_STRING);
-        neededSpaces = avgstring.ToString().Length;
+        neededSpaces = avgstring.Length;
         for (; neededSpaces < avgLength; ++neededSpaces)
 		{
             result += " ";
