@@ -28,8 +28,7 @@ public static class ListUtil
 	public static object CreateListOf(Type containedType)
 	{
 		Type genericListType = typeof(List<>).MakeGenericType(new Type[] { containedType });
-		object list = Activator.CreateInstance(genericListType);
-		return list;
+		return Activator.CreateInstance(genericListType);
 	}
 	
 	/// <summary>
@@ -196,8 +195,7 @@ public static class ListUtil
 		int length = container.Count;
 		for (int i = 0; i < length; i++)
 		{
-			T obj = container[i];
-			list.Add((T)obj.Clone());
+			list.Add((T)container[i].Clone());
 		}
 		return list;
 	}
@@ -210,8 +208,7 @@ public static class ListUtil
 		int length = from.Count;
 		for (int i = 0; i < length; i++)
 		{
-			T obj = from[i];
-			to.Add(obj);
+			to.Add(from[i]);
 		}
 	}
 	
@@ -223,8 +220,7 @@ public static class ListUtil
 		int length = from.Count;
 		for (int i = 0; i < length; i++)
 		{
-			T obj = from[i];
-			to.Add(obj);
+			to.Add(from[i]);
 		}
 	}
 	

@@ -161,8 +161,7 @@ public static class ReflectionUtil
 			}
 		}
 
-		MethodInfo result = methodCache[methodTypesKey];
-		return result;
+		return methodCache[methodTypesKey];
 	}
 
 	private static string GetAnyMethodTypesKey(Type[] methodTypes)
@@ -221,8 +220,7 @@ public static class ReflectionUtil
 		                                                         BindingFlags.Instance, null, new Type[0], null);
 		// A struct with no declared parameterless constructor starts from its default value; a
 		// class without one throws NullReferenceException, since tConstructor is then null.
-		T newInstance = tConstructor == null && typeof(T).IsValueType ? default(T) : (T) tConstructor.Invoke(null);
-		return newInstance;
+		return tConstructor == null && typeof(T).IsValueType ? default(T) : (T) tConstructor.Invoke(null);
 	}
 }
 
