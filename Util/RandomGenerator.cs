@@ -139,8 +139,7 @@ public class RandomGenerator {
 	///</summary>
 	public bool randBoolean(){
 		// True only when the top bit is clear and the value is non-zero.
-		Int32 rand = (Int32)nextValue();
-		return rand > 0;
+		return (Int32)nextValue() > 0;
 	}
 
 	///<summary>

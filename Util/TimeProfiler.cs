@@ -55,9 +55,8 @@ namespace Util
         {
             if (map_.ContainsKey(name))
             {
-                TimeWatch tw = map_[name];
                 // Returns only the stopped total; a still running span is not included.
-                return tw.difference_;
+                return map_[name].difference_;
             }
             // -1 marks an unknown name, since a real total is never below 0.
             return -1;
@@ -74,8 +73,7 @@ namespace Util
                 // Watches are created on first start and never removed; reset only zeros them.
                 map_[name] = new TimeWatch();
             }
-            TimeWatch tw = map_[name];
-            tw.start();
+            map_[name].start();
         }
 
         public void stopProfileWatch(string name)
@@ -83,8 +81,7 @@ namespace Util
             // Stopping an unknown name does nothing and creates no watch.
             if (map_.ContainsKey(name))
             {
-                TimeWatch tw = map_[name];
-                tw.stop();
+                map_[name].stop();
             }
         }
 
@@ -92,8 +89,7 @@ namespace Util
         {
             if (map_.ContainsKey(name))
             {
-                TimeWatch tw = map_[name];
-                tw.reset();
+                map_[name].reset();
             }
         }
 
@@ -101,8 +97,7 @@ namespace Util
         {
             if (map_.ContainsKey(name)) 
             {
-                TimeWatch tw = map_[name];
-                return tw.ToString();
+                return map_[name].ToString();
             }
             return "";
         }
