@@ -33,11 +33,11 @@ namespace Util {
                 // Pixels are row-major: pixel (x, y) sits at index y * texWidth + x.
                 int row_i = texWidth * y;
 
-                int min_x = row_i + Mathf.FloorToInt(Mathf.Max(0f, center.x - dx));
-                int max_x_ = row_i + Mathf.CeilToInt(Mathf.Min(center.x + dx, max_x));
+                int min_i = row_i + Mathf.FloorToInt(Mathf.Max(0f, center.x - dx));
+                int max_i = row_i + Mathf.CeilToInt(Mathf.Min(center.x + dx, max_x));
 
-                for (int x = min_x; x <= max_x_; x++)
-                    pixels[x] = color;
+                for (int i = min_i; i <= max_i; i++)
+                    pixels[i] = color;
             }
         }
 
