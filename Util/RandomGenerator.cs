@@ -77,49 +77,49 @@ public class RandomGenerator {
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 			}
 			t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 			mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 			t0 = t1;
-			t1 = mt_[(++k + 1) % 624];
+			t1 = mt_[(++k + 1) % P];
 			t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 			mt_[k] = mt_[k+397] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 			t0 = t1;
-			t1 = mt_[(++k + 1) % 624];
+			t1 = mt_[(++k + 1) % P];
 			while (k < 623){
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k-227] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k-227] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k-227] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 				t = (t0 & UPPER_BOUND) | (t1 & LOWER_BOUND); 
 				mt_[k] = mt_[k-227] ^ (t >> 1) ^ ((t & 1) * MASK_C);
 				t0 = t1;
-				t1 = mt_[(++k + 1) % 624];
+				t1 = mt_[(++k + 1) % P];
 			}
 			t = (mt_[623] & UPPER_BOUND) | (mt_[0] & LOWER_BOUND); 
 			mt_[623] = mt_[396] ^ (t >> 1) ^ ((t & 1) * MASK_C);
@@ -139,8 +139,7 @@ public class RandomGenerator {
 	///</summary>
 	public bool randBoolean(){
 		// True only when the top bit is clear and the value is non-zero.
-		Int32 rand = (Int32)nextValue();
-		return rand > 0;
+		return (Int32)nextValue() > 0;
 	}
 
 	///<summary>
@@ -217,7 +216,7 @@ public class RandomGenerator {
 	public float randFloatBetween(float minValue, float maxValue){
 		Debug.Assert(maxValue >= minValue, "maxValue must always be larger or equal to minValue");
 
-		return (float)(minValue + randFloat()*(maxValue-minValue));
+		return minValue + randFloat()*(maxValue-minValue);
 	}
 }
 
