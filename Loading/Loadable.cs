@@ -74,24 +74,22 @@ namespace Loading
 		// json変換
 		internal JsonNode toJson()
 		{
-			var type = GetType();
-			string name = type.FullName;
-			var vJ = doToJson();
+			string name = GetType().FullName;
+			var valueJson = doToJson();
 			var j = Json.Create();
 			// "T" holds the full type name and FromJson looks that type up by this name, so
 			// renaming or moving a derived class breaks existing JSON.
 			j["T"] = name;
-			j["V"] = vJ;
+			j["V"] = valueJson;
 			return j;
 		}
 		internal JsonNode toJson( Loadable defaultLoadable )
 		{
-			var type = GetType();
-			string name = type.FullName;
-			var pair = doToJson( defaultLoadable );
+			string name = GetType().FullName;
+			var valueJson = doToJson( defaultLoadable );
 			var j = Json.Create();
 			j["T"] = name;
-			j["V"] = pair;
+			j["V"] = valueJson;
 			return j;
 		}
 		protected abstract JsonNode doToJson();
