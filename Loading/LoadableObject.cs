@@ -60,16 +60,16 @@ namespace Loading {
 		}
 
 		override public bool isDefault(Loadable defaultLoadable) {
-			LoadableObject defaultLa = (LoadableObject)defaultLoadable;
+			LoadableObject defaultLo = (LoadableObject)defaultLoadable;
 
-			return loadable_.isDefault(defaultLa.loadable_);
+			return loadable_.isDefault(defaultLo.loadable_);
 		}
 
 		override protected bool doIsSameType(Loadable other) {
-			// When other is not a LoadableObject, otherML is null and the next line throws.
-			LoadableObject otherML = other as LoadableObject;
+			// When other is not a LoadableObject, otherLo is null and the next line throws.
+			LoadableObject otherLo = other as LoadableObject;
 
-			return loadable_.isSameType(otherML.loadable_);
+			return loadable_.isSameType(otherLo.loadable_);
 		}
 
 		override public void updateLoadable() {
@@ -95,31 +95,31 @@ namespace Loading {
 		}
 
 		override protected JsonNode doToJson(Loadable defaultLoadable) {
-			LoadableObject defaultO = (LoadableObject)defaultLoadable;
+			LoadableObject defaultLo = (LoadableObject)defaultLoadable;
 
 			JsonNode jsonObj = Json.Create();
 
 			jsonObj["N"] = name_;
 
-			jsonObj["L"] = loadable_.toJson(defaultO.loadable_);
+			jsonObj["L"] = loadable_.toJson(defaultLo.loadable_);
 
 			return jsonObj;
 		}
 
 		public static Loadable FromJson(JsonNode data, bool loadForEditor) {
-			LoadableObject lol = new LoadableObject();
+			LoadableObject lo = new LoadableObject();
 
-			lol.name_ = data["N"];
-			lol.loadable_ = Loadable.FromJson(data["L"], loadForEditor);
+			lo.name_ = data["N"];
+			lo.loadable_ = Loadable.FromJson(data["L"], loadForEditor);
 
-			return lol;
+			return lo;
 		}
 
 		public static IEnumerable<Loadable> IterativeFromJson(JsonNode data, bool loadForEditor) {
-			LoadableObject lol = new LoadableObject();
+			LoadableObject lo = new LoadableObject();
 
-			lol.name_ = data["N"];
-			lol.loadable_ = null;
+			lo.name_ = data["N"];
+			lo.loadable_ = null;
 
 			// Loadable.IterativeFromJson yields null while still working; each null is passed on
 			// to the caller, and the last non-null result becomes the wrapped loadable.
@@ -130,12 +130,12 @@ namespace Loading {
 					continue;
 				}
 
-				lol.loadable_ = l;
+				lo.loadable_ = l;
 			}
 
 			// The wrapper itself is yielded only once, after the inner sequence has run to its
 			// end.
-			yield return lol;
+			yield return lo;
 		}
 
 		Loadable loadable_;
