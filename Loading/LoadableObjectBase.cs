@@ -102,9 +102,9 @@ namespace Loading {
             // 因为编译时LoadableMapBase和LoadableObjectBase将类型擦除为object，所以无法静态创建它。
 
             MethodInfo method = ReflectionUtil.GetAnyMethod(GetType(), "getValueHelper");
-            MethodInfo loadHelper = method.MakeGenericMethod(
+            MethodInfo getValueHelper = method.MakeGenericMethod(
                     ReflectionUtil.GetTypeFromFullName(typeAsString_));
-            return ReflectionUtil.Invoke(loadHelper, this);
+            return ReflectionUtil.Invoke(getValueHelper, this);
         }
 
         /// <summary>
@@ -134,9 +134,9 @@ namespace Loading {
             // 因为编译时LoadableMapBase和LoadableObjectBase将类型擦除为object，所以无法静态创建它。
 
             MethodInfo method = ReflectionUtil.GetAnyMethod(GetType(), "iterativeGetValueHelper");
-            MethodInfo loadHelper = method.MakeGenericMethod(
+            MethodInfo iterativeGetValueHelper = method.MakeGenericMethod(
                     ReflectionUtil.GetTypeFromFullName(typeAsString_));
-            var loadCoroutine = ((IEnumerable<object>)ReflectionUtil.Invoke(loadHelper, this)).GetEnumerator();
+            var loadCoroutine = ((IEnumerable<object>)ReflectionUtil.Invoke(iterativeGetValueHelper, this)).GetEnumerator();
             while(loadCoroutine.MoveNext()) {
                 yield return loadCoroutine.Current;
             }
@@ -208,7 +208,7 @@ namespace Loading {
             // matches, so stored values survive changes to the type's members. An old child whose
             // type differs is dropped and the fresh one stays. New names with no old child keep
             // their fresh loaders.
-            for (int i = newLoadables.Count, j = 0; j < i; ++j) {
+            for (int count = newLoadables.Count, j = 0; j < count; ++j) {
                 Loadable newParam = newLoadables[j];
                 for (int n = loadables_.Count, k = 0; k < n; ++k) {
                     Loadable oldParam = loadables_[k];
@@ -242,7 +242,7 @@ namespace Loading {
                     : LoadableUtil.GetLoadableParams(valueType_));
             // Works like updateLoadable, but it yields once for every step of each matched child's
             // own update, so a deep tree can be spread across frames.
-            for (int i = newLoadables.Count, j = 0; j < i; ++j) {
+            for (int count = newLoadables.Count, j = 0; j < count; ++j) {
                 Loadable newParam = newLoadables[j];
                 for (int n = loadables_.Count, k = 0; k < n; ++k) {
                     Loadable oldParam = loadables_[k];
@@ -385,18 +385,18 @@ namespace Loading {
             foreach (var jsonLoadable in data["P"].Children) {
                 // If a child's iterator ends without giving a non-null result, null is added to
                 // loadables_.
-                Loadable tmp = null;
-                var fajson = Loadable.IterativeFromJson(jsonLoadable, loadForEditor).GetEnumerator();
-                while(fajson.MoveNext()) {
-                    Loadable v = fajson.Current;
+                Loadable child = null;
+                var iterativeFromJsonEnum = Loadable.IterativeFromJson(jsonLoadable, loadForEditor).GetEnumerator();
+                while(iterativeFromJsonEnum.MoveNext()) {
+                    Loadable v = iterativeFromJsonEnum.Current;
                     yield return null;
                     if (v != null) {
-                        tmp = v;
+                        child = v;
                         break;
                     }
                 }
                 
-                loadable.loadables_.Add(tmp);
+                loadable.loadables_.Add(child);
             }
             loadable.typeAsString_ = data["T"];
             // Every step before this one yields null, and callers treat the first non-null result
