@@ -64,8 +64,7 @@ namespace Loading {
             var iterativeLoadHelperEnum = ((IEnumerable<VoidType>)ReflectionUtil.Invoke(iterativeLoadHelper, this, target, superLoadable)).GetEnumerator();
             //运行
             while(iterativeLoadHelperEnum.MoveNext()) {
-                VoidType v = iterativeLoadHelperEnum.Current;
-                yield return v;
+                yield return iterativeLoadHelperEnum.Current;
             }
             yield break;
         }
@@ -158,7 +157,6 @@ namespace Loading {
                 var iterativeLoadCo = subValueLoadable.iterativeLoad(value, subKeyLoadable).GetEnumerator();
                 //运行协程
                 while(iterativeLoadCo.MoveNext()) {
-                    VoidType v = iterativeLoadCo.Current;
                     yield return null;
                 }
             }
@@ -254,7 +252,6 @@ namespace Loading {
                             
                             //运行携程
                             while(coro.MoveNext()) {
-                                VoidType v = coro.Current;
                                 yield return null;
                             }
                             
