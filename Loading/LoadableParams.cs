@@ -150,16 +150,16 @@ namespace Loading
 
         public static LoadableCustomEnum CreateInstance<T>(string loadParamName, T defaultVal, Action<object, T> loadCallback)
         {
-            Type loadableCustomEnumType = typeof(CustomEnum<>).MakeGenericType(new[] {typeof(T)});
+            Type customEnumType = typeof(CustomEnum<>).MakeGenericType(new[] {typeof(T)});
             // The type must derive from CustomEnum<T> for itself. GetName and GetNames are looked
             // up on that generic base.
-            System.Diagnostics.Debug.Assert(loadableCustomEnumType.IsAssignableFrom(typeof(T)), "Must use a CustomEnum type with this Loadable object");
+            System.Diagnostics.Debug.Assert(customEnumType.IsAssignableFrom(typeof(T)), "Must use a CustomEnum type with this Loadable object");
             var newLoadable = new LoadableCustomEnum();
             newLoadable.name_ = loadParamName;
             newLoadable.valueType_ = typeof(T);
             // The default is stored by name, not by value. JSON, isDefault and the popup all work
             // on this name string.
-            newLoadable.valueName_ = defaultVal == null ? "" : (ReflectionUtil.Invoke(loadableCustomEnumType.GetMethod("GetName"), null, defaultVal) as string);
+            newLoadable.valueName_ = defaultVal == null ? "" : (ReflectionUtil.Invoke(customEnumType.GetMethod("GetName"), null, defaultVal) as string);
             newLoadable.typeAsString_ = newLoadable.valueType_.FullName;
             newLoadable.loadCallback_ = loadCallback;
             newLoadable.initEnumNames();
@@ -275,10 +275,10 @@ namespace Loading
                 {
                     valueType_ = ReflectionUtil.GetTypeFromFullName(typeAsString_);
                 }
-                Type customEnumType_ = typeof(CustomEnum<>).MakeGenericType(new[] { valueType_ });
+                Type customEnumType = typeof(CustomEnum<>).MakeGenericType(new[] { valueType_ });
 
                 enumNames_.Add("---Select " + valueType_.Name + "---");
-                MethodInfo getNamesMethod = customEnumType_.GetMethod("GetNames");
+                MethodInfo getNamesMethod = customEnumType.GetMethod("GetNames");
                 List<string> methodResult = ReflectionUtil.Invoke(getNamesMethod, null) as List<string>;
                 // This is the same list instance as methodResult, so the in-place sort also orders
                 // what AddRange appends. Names end up in ordinal string order after the
