@@ -192,8 +192,7 @@ namespace Loading
         public override IEnumerable<VoidType> iterativeLoad(object target, Loadable valueLoadable)
         {
             LoadableCustomEnum loadableCustomEnum = (LoadableCustomEnum)valueLoadable;
-            Type thisType = GetType();
-            MethodInfo loadHelperMethod = ReflectionUtil.GetAnyMethod(thisType, "loadHelper", typeof(object), GetType());
+            MethodInfo loadHelperMethod = ReflectionUtil.GetAnyMethod(GetType(), "loadHelper", typeof(object), GetType());
             yield return null;
             MethodInfo loadHelperMethodForValueType = loadHelperMethod.MakeGenericMethod(valueType_);
             yield return null;
@@ -280,11 +279,8 @@ namespace Loading
                 enumNames_.Add("---Select " + valueType_.Name + "---");
                 MethodInfo getNamesMethod = customEnumType.GetMethod("GetNames");
                 List<string> methodResult = ReflectionUtil.Invoke(getNamesMethod, null) as List<string>;
-                // This is the same list instance as methodResult, so the in-place sort also orders
-                // what AddRange appends. Names end up in ordinal string order after the
-                // placeholder.
-                List<string> sortedMethodResult = methodResult as List<string>;
-                sortedMethodResult.Sort((string lhs, string rhs) => { return lhs.CompareTo(rhs); });
+                // Names end up in ordinal string order after the placeholder.
+                methodResult.Sort((string lhs, string rhs) => { return lhs.CompareTo(rhs); });
                 enumNames_.AddRange(methodResult);
             }
         }
@@ -573,14 +569,12 @@ namespace Loading
 
         protected override JsonNode doToJson()
         {
-            var node = Json.Create();
-            return node;
+            return Json.Create();
         }
 
         public static Loadable FromJson(JsonNode data, bool loadForEditor)
         {
-            LoadableFoldoutEnd loadable = new LoadableFoldoutEnd();
-            return loadable;
+            return new LoadableFoldoutEnd();
         }
     }
 
