@@ -211,8 +211,7 @@ namespace Loading {
     }
 
     public override object getValue() {
-      Type t = GetType();
-      MethodInfo getValueHelper = ReflectionUtil.GetAnyMethod(t, "getValueHelper");
+      MethodInfo getValueHelper = ReflectionUtil.GetAnyMethod(GetType(), "getValueHelper");
       MethodInfo genericGetValueHelper = getValueHelper.MakeGenericMethod(ReflectionUtil.GetTypeFromFullName(typeAsString_));
       return ReflectionUtil.Invoke(genericGetValueHelper, this);
     }
@@ -227,8 +226,7 @@ namespace Loading {
     }
 
     public override IEnumerable<object> iterativeGetValue() {
-      Type t = GetType();
-      MethodInfo getValueHelper = ReflectionUtil.GetAnyMethod(t, "iterativeGetValueHelper");
+      MethodInfo getValueHelper = ReflectionUtil.GetAnyMethod(GetType(), "iterativeGetValueHelper");
       MethodInfo genericGetValueHelper = getValueHelper.MakeGenericMethod(ReflectionUtil.GetTypeFromFullName(typeAsString_));
       foreach (var item in (IEnumerable<object>)ReflectionUtil.Invoke(genericGetValueHelper, this)) {
         yield return item;

@@ -124,7 +124,6 @@ namespace Loading
                 /// NOTE: this only matters when running a version of the game where we load from the engine, not the app
                 TextAsset textAsset = EditorUtilWrapper.LoadNecessaryTextAsset(assetPath);
                 yield return null;
-                string json = textAsset.text;
                 JsonNode rootJsonNode = null;
                 // Iterative parsing yields null until the root node is ready; the first non-null
                 // node is taken as the result.

@@ -56,12 +56,10 @@ namespace Loading {
 
     public static Loadable FromJson(JsonNode data, bool loadForEditor) {
       
-			LoadableRange loadableRange = new LoadableRange() {
+			return new LoadableRange() {
         name_ = (string)data["N"],
 				param_ = Range.Parse((string)data["P"]),
       };
-
-      return loadableRange;
     }
   }
 }
