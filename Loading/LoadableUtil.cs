@@ -88,8 +88,7 @@ namespace Loading
         {
             // this function always starts out as a static function defined in the class
             // we use GetAnyMethod() to force the reflection system to find this static function defined in the object
-            List<Loadable> loadables = ReflectionUtil.GetAnyMethod(objType, "GetLoadables").Invoke(null, new object[0]) as List<Loadable>;
-            return loadables;
+            return ReflectionUtil.GetAnyMethod(objType, "GetLoadables").Invoke(null, new object[0]) as List<Loadable>;
         }
 
         public static List<Loadable> GetCachedLoadables(this Type objType)
@@ -113,8 +112,7 @@ namespace Loading
         {
             Debug.Assert(IsLoadableObject(objType),
                 "Only LoadableObjects should be used to call GetLoadableParams on");
-            List<Loadable> loadables = ReflectionUtil.GetAnyMethod(objType, "GetLoadableParams").Invoke(null, new object[0]) as List<Loadable>;
-            return loadables;
+            return ReflectionUtil.GetAnyMethod(objType, "GetLoadableParams").Invoke(null, new object[0]) as List<Loadable>;
         }
 
         public static List<Loadable> GetCachedLoadableParams(this Type objType)
@@ -140,8 +138,7 @@ namespace Loading
         {
             // Binds varName as the last argument, so the returned callback only needs the target
             // and the value.
-            Action<object, ValueType> bind = FunctionUtil.BindLast<object, ValueType, string>(ReflectionUtil.SetVarByName<TargetType, ValueType>, varName);
-            return bind;
+            return FunctionUtil.BindLast<object, ValueType, string>(ReflectionUtil.SetVarByName<TargetType, ValueType>, varName);
         }
 
 
@@ -154,9 +151,8 @@ namespace Loading
         public static bool IsLoadableDataObject(this Type type)
         {
             // determine if we should init this type as a LoadableDataObject
-            bool isLoadableDataObject = typeof(LoadableDataObject).IsAssignableFrom(type) &&
-                                           ReflectionUtil.GetAnyMethod(type, "GetLoadables") != null;
-            return isLoadableDataObject;
+            return typeof(LoadableDataObject).IsAssignableFrom(type) &&
+                   ReflectionUtil.GetAnyMethod(type, "GetLoadables") != null;
         }
 
         /// <summary>
