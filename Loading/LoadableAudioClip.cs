@@ -12,7 +12,7 @@ public class LoadableAudioClip : Loadable {
     /// <summary>
     /// Field cache rebuilt from the path while it is null.
     /// </summary>
-    UnityEngine.AudioClip guiAudioClip;
+    UnityEngine.AudioClip guiAudioClip_;
 
     public static LoadableAudioClip
         CreateInstance(
@@ -58,10 +58,10 @@ public class LoadableAudioClip : Loadable {
 
     protected override void doOnGUI() {
         // If the tag was changed, update the clip.
-        if (guiAudioClip==null
+        if (guiAudioClip_==null
             && param_!=null && param_!="") {
-            guiAudioClip = Util.EditorUtilWrapper.LoadAssetAtPath<UnityEngine.AudioClip>(param_);
-            if (guiAudioClip==null) {
+            guiAudioClip_ = Util.EditorUtilWrapper.LoadAssetAtPath<UnityEngine.AudioClip>(param_);
+            if (guiAudioClip_==null) {
                 param_ = "";
             }
         }
@@ -71,9 +71,9 @@ public class LoadableAudioClip : Loadable {
         Util.EditorUtilWrapper.IndentedPrefixLabel(name_);
 
         Util.EditorUtilWrapper.BeginTempIndent();
-        guiAudioClip
+        guiAudioClip_
             = Util.EditorUtilWrapper.ObjectField(
-                guiAudioClip,
+                guiAudioClip_,
                 typeof(UnityEngine.AudioClip),
                 false
             ) as UnityEngine.AudioClip;
@@ -81,7 +81,7 @@ public class LoadableAudioClip : Loadable {
 
         // If the clip was changed, update the tag.
         if (UnityEngine.GUI.changed) {
-            param_ = guiAudioClip==null ? "" : Util.EditorUtilWrapper.GetAssetPath(guiAudioClip);
+            param_ = guiAudioClip_==null ? "" : Util.EditorUtilWrapper.GetAssetPath(guiAudioClip_);
         }
 
         Util.EditorUtilWrapper.EndHorizontal();
