@@ -719,7 +719,7 @@ namespace Gfx {
         /// </summary>
         protected virtual void SetColorToGameObject(Color color) {
             // The RGB part is converted once and reused. Only the alpha byte changes per renderer.
-            Color32 color32 = (Color32)color;
+            Color32 color32 = color;
             int i = 0;
             Renderer[] rs = gameObj_.GetComponentsInChildren<Renderer>(true);
             foreach (Renderer r in rs) {
@@ -816,7 +816,7 @@ namespace Gfx {
         /// </summary>
         /// <returns>The position as a Vector2.</returns>
         public virtual Vector2 getPosition() {
-            return (Vector2)gameObj_.transform.position;
+            return gameObj_.transform.position;
         }
 
 	    /// <summary>

@@ -85,7 +85,7 @@ namespace Gfx
         public VectorArt(ICurve2D curve, int precision, Color lineColor, float lineWidth)
         {
             // Converting to Color32 quantizes each channel to 0-255.
-            setAsCurveArt(curve, precision, (Color32)lineColor, lineWidth);
+            setAsCurveArt(curve, precision, lineColor, lineWidth);
         }
 
         public VectorArt(IList<Vector2> vertices, Color borderColor, float borderWidth) :
