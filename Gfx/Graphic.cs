@@ -224,8 +224,7 @@ namespace Gfx {
         protected static void SetGameObject(object target, GameObject gameObj) {
             Graphic gfx = target as Graphic;
             if (EditorUtilWrapper.IN_GAME_MODE) {
-                GameObject go = GameObjectUtil.CloneGameObjWithSharedMaterials(gameObj);
-                gfx.setGameObject(go);
+                gfx.setGameObject(GameObjectUtil.CloneGameObjWithSharedMaterials(gameObj));
             }
         }
         #endregion Constructors

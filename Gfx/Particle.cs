@@ -67,8 +67,7 @@ namespace Gfx {
         public Particle() {}
 		
 		public object Clone() {
-			Particle o = new Particle(this);
-			return o;
+			return new Particle(this);
 		}
     }
 }

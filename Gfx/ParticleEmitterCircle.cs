@@ -107,9 +107,8 @@ namespace Gfx {
 			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
 			float accel = acceleration_.getValue( squirrel3 ) * scale_;
 			//return particle
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterCircle(this); }

@@ -140,8 +140,7 @@ namespace Gfx
       r = RandomMgr.Instance.gen_.randFloat();
       float change = acceleration_.getValue(r) * scale_;
 
-      Particle p = new Particle(graphic, emitPos, lifeTime, killTime, ang, start, change, gravity_, orient_);
-      return p;
+      return new Particle(graphic, emitPos, lifeTime, killTime, ang, start, change, gravity_, orient_);
     }
 
     public override System.Object Clone()

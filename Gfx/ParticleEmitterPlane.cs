@@ -94,9 +94,8 @@ namespace Gfx {
 			float accel = acceleration_.getValue( squirrel3 ) * scale_;
 			//particles are perpendicular to the origin x value
 			angle += 90f; 
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterPlane(this); }

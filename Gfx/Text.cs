@@ -284,8 +284,7 @@ namespace Gfx {
 			else {
 				Renderer renderer = textMesh_.GetComponent<Renderer>();
 				textMesh_.text = word;
-				float width = renderer.bounds.size.x;
-				return width;
+				return renderer.bounds.size.x;
 			}
 		}
 		

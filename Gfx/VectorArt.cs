@@ -135,8 +135,7 @@ namespace Gfx
             // Outside game mode the definition is not applied, so no mesh objects are created.
             if (EditorUtilWrapper.IN_GAME_MODE)
             {
-                VectorArt vart = target as VectorArt;
-                val.define(vart);
+                val.define(target as VectorArt);
             }
         }
 
@@ -782,9 +781,8 @@ namespace Gfx
         public static int GetCurvePrecision(ICurve2D curve)
         {
             float approxLength = curve.getApproxLength();
-            int precision = approxLength < MINIMUM_CURVE_LENGTH ? MINIMUM_CURVE_PRECISION :
+            return approxLength < MINIMUM_CURVE_LENGTH ? MINIMUM_CURVE_PRECISION :
                                                     (int)(approxLength * CURVE_PRECISION_MULTIPLIER + 1);
-            return precision;
         }
 
         /// <summary>
