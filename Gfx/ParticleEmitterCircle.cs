@@ -90,8 +90,8 @@ namespace Gfx {
 			//choose a random position within the circle radius
 			float radius = RandomMgr.Instance.gen_.randFloatUpto( radius_ * scale_);
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
-			float angle = this.angle_ + angleRng_.getValue(squirrel1);
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
+			float angle = this.angle_ + angleRng_.getValue(angleRand);
 			//get the x and y offsets from this angle and radius
 			float angleRad = (angle * Mathf.Deg2Rad);
 			// The offset uses the same angle the particle is given, so that angle points along the
@@ -99,13 +99,13 @@ namespace Gfx {
 			Vector2 position = new Vector2 (Mathf.Cos(angleRad) * radius + pos_.x, 
 			                                Mathf.Sin(angleRad) * radius + pos_.y);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
 			// Speed and acceleration scale with the emitter, but gravity_ is passed unscaled.
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
 			return new Particle(graphic, position, lifeTime, killTime, 
 			                    angle, speed, accel, gravity_, orient_);

@@ -124,11 +124,11 @@ namespace Gfx {
 			angle += this.angle_;
 
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
 			return new Particle(graphic, position, lifeTime, killTime, 
 			                    angle, speed, accel, gravity_, orient_);

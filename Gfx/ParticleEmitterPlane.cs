@@ -87,11 +87,11 @@ namespace Gfx {
 			Vector2 position = new Vector2 (Mathf.Cos(angleRad) * x_val + pos_.x, 
 			                                Mathf.Sin(angleRad) * x_val + pos_.y);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//particles are perpendicular to the origin x value
 			angle += 90f; 
 			return new Particle(graphic, position, lifeTime, killTime, 

@@ -77,17 +77,17 @@ namespace Gfx {
 
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
 			// angleRng_ is an offset added to angle_, so rotating the emitter turns the whole
 			// spread.
-			float angle = this.angle_ + angleRng_.getValue(squirrel1);
+			float angle = this.angle_ + angleRng_.getValue(angleRand);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
 			// Speed and acceleration scale with scale_, but gravity_ does not.
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
 			return new Particle(graphic, pos_, lifeTime, killTime, 
 			                    angle, speed, accel, gravity_, orient_);

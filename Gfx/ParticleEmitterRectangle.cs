@@ -98,18 +98,18 @@ namespace Gfx {
 			position.x = RandomMgr.Instance.gen_.randFloatBetween( -halfWidth_, halfWidth_ );
 			position.y = RandomMgr.Instance.gen_.randFloatBetween( -halfHeight_, halfHeight_ );
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
-			float angle = angleRng_.getValue(squirrel1);
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
+			float angle = angleRng_.getValue(angleRand);
 
 			position += pos_;
 			angle += this.angle_;
 
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
 			return new Particle(graphic, position, lifeTime, killTime, 
 			                    angle, speed, accel, gravity_, orient_);
