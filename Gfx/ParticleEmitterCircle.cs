@@ -71,15 +71,15 @@ namespace Gfx {
 		
 		/// <summary>
 		/// Runs for the Acceleration entry and also orders initialSpeed_, whose entry comes earlier
-		/// in the list. target must be a ParticleEmitterCircle, or target1 is null and the next
+		/// in the list. target must be a ParticleEmitterCircle, or emitter is null and the next
 		/// line throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterCircle target1 = (target as ParticleEmitterCircle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
+			ParticleEmitterCircle emitter = (target as ParticleEmitterCircle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
 		}
 		
 		/// <summary>

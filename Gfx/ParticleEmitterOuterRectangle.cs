@@ -67,12 +67,12 @@ namespace Gfx {
 		/// Acceleration in the list. Each call halves them once more.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterOuterRectangle target1 = (target as ParticleEmitterOuterRectangle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();		
-			target1.halfWidth_ *= .5f;
-			target1.halfHeight_ *= .5f;
+			ParticleEmitterOuterRectangle emitter = (target as ParticleEmitterOuterRectangle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();		
+			emitter.halfWidth_ *= .5f;
+			emitter.halfHeight_ *= .5f;
 		}
 
 		/// <summary>

@@ -66,10 +66,10 @@ namespace Gfx {
 		/// in the list.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterPlane target1 = (target as ParticleEmitterPlane);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
+			ParticleEmitterPlane emitter = (target as ParticleEmitterPlane);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
 		}
 
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {

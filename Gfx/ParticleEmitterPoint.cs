@@ -68,11 +68,11 @@ namespace Gfx {
 		/// the list. target must be a ParticleEmitterPoint, or the next line throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterPoint target1 = (target as ParticleEmitterPoint);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
+			ParticleEmitterPoint emitter = (target as ParticleEmitterPoint);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
 		}
 
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {

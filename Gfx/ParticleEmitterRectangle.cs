@@ -75,17 +75,17 @@ namespace Gfx {
 		
 		/// <summary>
 		/// Width and Height come before Acceleration in the list, so they are halved here, once per
-		/// call. target must be a ParticleEmitterRectangle, or target1 is null and the next line
+		/// call. target must be a ParticleEmitterRectangle, or emitter is null and the next line
 		/// throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterRectangle target1 = (target as ParticleEmitterRectangle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
-			target1.halfHeight_ *= .5f;
-			target1.halfWidth_ *= .5f;
+			ParticleEmitterRectangle emitter = (target as ParticleEmitterRectangle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
+			emitter.halfHeight_ *= .5f;
+			emitter.halfWidth_ *= .5f;
 		}
 		
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {
