@@ -267,20 +267,20 @@ namespace Gfx {
                     }
                 }
 
-                TextMesh[] txtMsss = gameObj_.GetComponentsInChildren<TextMesh>(true);
-                foreach (TextMesh txtMss in txtMsss) {
+                TextMesh[] textMeshes = gameObj_.GetComponentsInChildren<TextMesh>(true);
+                foreach (TextMesh textMesh in textMeshes) {
                     // Inactive text objects are switched on only for the bounds read, then put
                     // back to their previous active state.
-                    bool active = txtMss.gameObject.activeSelf;
-                    txtMss.gameObject.SetActive(true);
-                    Renderer r = txtMss.GetComponent<Renderer>();
+                    bool active = textMesh.gameObject.activeSelf;
+                    textMesh.gameObject.SetActive(true);
+                    Renderer r = textMesh.GetComponent<Renderer>();
                     if (BoundsUtil.IsZero(bounds)) {
                         bounds = r.bounds;
                     }
                     else {
                         bounds.Encapsulate(r.bounds);
                     }
-                    txtMss.gameObject.SetActive(active);
+                    textMesh.gameObject.SetActive(active);
                 }
                 return bounds;
             }
