@@ -110,7 +110,7 @@ namespace Gfx {
         internal void unsubscribe() {
             if (subscribed_) {
                 subscribed_ = false;
-                GraphicMgr.Instance.unsubcribleGraphic(this);
+                GraphicMgr.Instance.unsubscribeGraphic(this);
             }
         }
         #endregion

@@ -138,7 +138,7 @@ namespace Gfx {
             }
         }
 
-        internal void unsubcribleGraphic(Graphic graphic) {
+        internal void unsubscribeGraphic(Graphic graphic) {
             if (updating_) {
                 this.graphicsDiff_.Add(graphic);
                 this.graphicsDiffAdded_.Add(false);
