@@ -50,7 +50,7 @@ public class LoadableResDependentGameObject : Loadable {
 	{
 		// Heights of 749 and below use the low asset; 750 and above use the high one. An empty
 		// path gives null.
-		if (Screen.height < 750) {
+		if (Screen.height < ResDependentConstants.HIGH_RES_HEIGHT) {
 			if (lowParam_ == null || lowParam_ == "") return null;
 			return EditorUtilWrapper.LoadAssetAtPath<GameObject>(lowParam_);
 		}
