@@ -547,10 +547,10 @@ namespace Gfx {
             // Example: a loop value of 1.0 at ratio 2 with time 0.5 gives 2 / (0.5 - 1e-6), about
             // 4.00001. Since time exceeds 1e-6, the divisor stays positive.
             float ratio = getTimeToFinishLoop() * timeRatio_;
-            if (time > 1e-6f) {
+            if (time > MathUtil.EPSILON) {
                 // A zero value, as with no Animation, leaves the speed unchanged.
                 if (ratio > 0) {  
-                    ratio /= (time - 1e-6f);
+                    ratio /= (time - MathUtil.EPSILON);
                     setTimeRatio(ratio);
                 }
             }
@@ -581,7 +581,7 @@ namespace Gfx {
         public virtual void setScale(float scale) {
             // Zero becomes 1e-6, so the transform never collapses and scale_ is never zero in the
             // division below.
-            if (scale == 0f) scale = 1e-6f;
+            if (scale == 0f) scale = MathUtil.EPSILON;
             if (children_.Count > 0) {
                 // Ratio from the old scale to the new one. Child transforms already follow the
                 // parent, so only their stored scale_ is updated. Example: going from 2 to 3 gives

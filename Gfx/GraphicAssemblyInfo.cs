@@ -69,7 +69,7 @@ public class GraphicAssemblyInfo {
 	private static void SetColorTint(object target, Color colorTint) {
 		// Tints with alpha at or below 0.000001 are skipped rather than applied, so a clear tint
 		// means "no tint" instead of making the graphic invisible.
-		if (colorTint.a > 0.000001f) {
+		if (colorTint.a > MathUtil.EPSILON) {
 			GraphicAssemblyInfo gfx = target as GraphicAssemblyInfo;
 			gfx.gfx_.setColor(colorTint);
 		}
