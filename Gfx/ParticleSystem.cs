@@ -267,14 +267,14 @@ namespace Gfx {
                     particles_.next_ = newParticle;
 
                     // Advances the new particle by the time since its slot in a single step.
-                    float currentTime = currTime_ - nextEmit_;
-                    newParticle.speed_ = newParticle.speed_ + newParticle.accel_ * currentTime;
-                    newParticle.pos_ = newParticle.pos_ + newParticle.speed_ * currentTime;
+                    float timeSinceSlot = currTime_ - nextEmit_;
+                    newParticle.speed_ = newParticle.speed_ + newParticle.accel_ * timeSinceSlot;
+                    newParticle.pos_ = newParticle.pos_ + newParticle.speed_ * timeSinceSlot;
 
-                    float alpha = particleType_.alphaProgression_.getValue(currentTime / lifeTime);
+                    float alpha = particleType_.alphaProgression_.getValue(timeSinceSlot / lifeTime);
                     alpha *= currAlpha;
                     newParticle.gfx_.setAlpha(alpha);
-                    newParticle.gfx_.update(currentTime);
+                    newParticle.gfx_.update(timeSinceSlot);
                     newParticle.gfx_.moveTo(newParticle.pos_);
 
                     newParticle.gfx_.gameObj_.transform.parent = gameObj_.transform;
