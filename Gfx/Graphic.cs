@@ -110,7 +110,7 @@ namespace Gfx {
         internal void unsubscribe() {
             if (subscribed_) {
                 subscribed_ = false;
-                GraphicMgr.Instance.unsubcribleGraphic(this);
+                GraphicMgr.Instance.unsubscribeGraphic(this);
             }
         }
         #endregion
@@ -224,8 +224,7 @@ namespace Gfx {
         protected static void SetGameObject(object target, GameObject gameObj) {
             Graphic gfx = target as Graphic;
             if (EditorUtilWrapper.IN_GAME_MODE) {
-                GameObject go = GameObjectUtil.CloneGameObjWithSharedMaterials(gameObj);
-                gfx.setGameObject(go);
+                gfx.setGameObject(GameObjectUtil.CloneGameObjWithSharedMaterials(gameObj));
             }
         }
         #endregion Constructors
@@ -268,20 +267,20 @@ namespace Gfx {
                     }
                 }
 
-                TextMesh[] txtMsss = gameObj_.GetComponentsInChildren<TextMesh>(true);
-                foreach (TextMesh txtMss in txtMsss) {
+                TextMesh[] textMeshes = gameObj_.GetComponentsInChildren<TextMesh>(true);
+                foreach (TextMesh textMesh in textMeshes) {
                     // Inactive text objects are switched on only for the bounds read, then put
                     // back to their previous active state.
-                    bool active = txtMss.gameObject.activeSelf;
-                    txtMss.gameObject.SetActive(true);
-                    Renderer r = txtMss.GetComponent<Renderer>();
+                    bool active = textMesh.gameObject.activeSelf;
+                    textMesh.gameObject.SetActive(true);
+                    Renderer r = textMesh.GetComponent<Renderer>();
                     if (BoundsUtil.IsZero(bounds)) {
                         bounds = r.bounds;
                     }
                     else {
                         bounds.Encapsulate(r.bounds);
                     }
-                    txtMss.gameObject.SetActive(active);
+                    textMesh.gameObject.SetActive(active);
                 }
                 return bounds;
             }
@@ -548,10 +547,10 @@ namespace Gfx {
             // Example: a loop value of 1.0 at ratio 2 with time 0.5 gives 2 / (0.5 - 1e-6), about
             // 4.00001. Since time exceeds 1e-6, the divisor stays positive.
             float ratio = getTimeToFinishLoop() * timeRatio_;
-            if (time > 1e-6f) {
+            if (time > MathUtil.EPSILON) {
                 // A zero value, as with no Animation, leaves the speed unchanged.
                 if (ratio > 0) {  
-                    ratio /= (time - 1e-6f);
+                    ratio /= (time - MathUtil.EPSILON);
                     setTimeRatio(ratio);
                 }
             }
@@ -582,7 +581,7 @@ namespace Gfx {
         public virtual void setScale(float scale) {
             // Zero becomes 1e-6, so the transform never collapses and scale_ is never zero in the
             // division below.
-            if (scale == 0f) scale = 1e-6f;
+            if (scale == 0f) scale = MathUtil.EPSILON;
             if (children_.Count > 0) {
                 // Ratio from the old scale to the new one. Child transforms already follow the
                 // parent, so only their stored scale_ is updated. Example: going from 2 to 3 gives
@@ -719,7 +718,7 @@ namespace Gfx {
         /// </summary>
         protected virtual void SetColorToGameObject(Color color) {
             // The RGB part is converted once and reused. Only the alpha byte changes per renderer.
-            Color32 color32 = (Color32)color;
+            Color32 color32 = color;
             int i = 0;
             Renderer[] rs = gameObj_.GetComponentsInChildren<Renderer>(true);
             foreach (Renderer r in rs) {
@@ -816,7 +815,7 @@ namespace Gfx {
         /// </summary>
         /// <returns>The position as a Vector2.</returns>
         public virtual Vector2 getPosition() {
-            return (Vector2)gameObj_.transform.position;
+            return gameObj_.transform.position;
         }
 
 	    /// <summary>

@@ -71,15 +71,15 @@ namespace Gfx {
 		
 		/// <summary>
 		/// Runs for the Acceleration entry and also orders initialSpeed_, whose entry comes earlier
-		/// in the list. target must be a ParticleEmitterCircle, or target1 is null and the next
+		/// in the list. target must be a ParticleEmitterCircle, or emitter is null and the next
 		/// line throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterCircle target1 = (target as ParticleEmitterCircle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
+			ParticleEmitterCircle emitter = (target as ParticleEmitterCircle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
 		}
 		
 		/// <summary>
@@ -90,8 +90,8 @@ namespace Gfx {
 			//choose a random position within the circle radius
 			float radius = RandomMgr.Instance.gen_.randFloatUpto( radius_ * scale_);
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
-			float angle = this.angle_ + angleRng_.getValue(squirrel1);
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
+			float angle = this.angle_ + angleRng_.getValue(angleRand);
 			//get the x and y offsets from this angle and radius
 			float angleRad = (angle * Mathf.Deg2Rad);
 			// The offset uses the same angle the particle is given, so that angle points along the
@@ -99,17 +99,16 @@ namespace Gfx {
 			Vector2 position = new Vector2 (Mathf.Cos(angleRad) * radius + pos_.x, 
 			                                Mathf.Sin(angleRad) * radius + pos_.y);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
 			// Speed and acceleration scale with the emitter, but gravity_ is passed unscaled.
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterCircle(this); }

@@ -67,12 +67,12 @@ namespace Gfx {
 		/// Acceleration in the list. Each call halves them once more.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterOuterRectangle target1 = (target as ParticleEmitterOuterRectangle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();		
-			target1.halfWidth_ *= .5f;
-			target1.halfHeight_ *= .5f;
+			ParticleEmitterOuterRectangle emitter = (target as ParticleEmitterOuterRectangle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();		
+			emitter.halfWidth_ *= .5f;
+			emitter.halfHeight_ *= .5f;
 		}
 
 		/// <summary>
@@ -124,15 +124,14 @@ namespace Gfx {
 			angle += this.angle_;
 
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterOuterRectangle(this); }

@@ -66,10 +66,10 @@ namespace Gfx {
 		/// in the list.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterPlane target1 = (target as ParticleEmitterPlane);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
+			ParticleEmitterPlane emitter = (target as ParticleEmitterPlane);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
 		}
 
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {
@@ -87,16 +87,15 @@ namespace Gfx {
 			Vector2 position = new Vector2 (Mathf.Cos(angleRad) * x_val + pos_.x, 
 			                                Mathf.Sin(angleRad) * x_val + pos_.y);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//particles are perpendicular to the origin x value
 			angle += 90f; 
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterPlane(this); }

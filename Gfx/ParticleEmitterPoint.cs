@@ -68,30 +68,29 @@ namespace Gfx {
 		/// the list. target must be a ParticleEmitterPoint, or the next line throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterPoint target1 = (target as ParticleEmitterPoint);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
+			ParticleEmitterPoint emitter = (target as ParticleEmitterPoint);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
 		}
 
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
 			// angleRng_ is an offset added to angle_, so rotating the emitter turns the whole
 			// spread.
-			float angle = this.angle_ + angleRng_.getValue(squirrel1);
+			float angle = this.angle_ + angleRng_.getValue(angleRand);
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
 			// Speed and acceleration scale with scale_, but gravity_ does not.
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
-			Particle ret = new Particle(graphic, pos_, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, pos_, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterPoint(this); }

@@ -75,17 +75,17 @@ namespace Gfx {
 		
 		/// <summary>
 		/// Width and Height come before Acceleration in the list, so they are halved here, once per
-		/// call. target must be a ParticleEmitterRectangle, or target1 is null and the next line
+		/// call. target must be a ParticleEmitterRectangle, or emitter is null and the next line
 		/// throws.
 		/// </summary>
 		private static void SetAcceleration(object target, Math.Range val) {
-			ParticleEmitterRectangle target1 = (target as ParticleEmitterRectangle);
-			target1.acceleration_ = val;
-			target1.acceleration_.order();
-			target1.initialSpeed_.order();
-			target1.angleRng_.order();
-			target1.halfHeight_ *= .5f;
-			target1.halfWidth_ *= .5f;
+			ParticleEmitterRectangle emitter = (target as ParticleEmitterRectangle);
+			emitter.acceleration_ = val;
+			emitter.acceleration_.order();
+			emitter.initialSpeed_.order();
+			emitter.angleRng_.order();
+			emitter.halfHeight_ *= .5f;
+			emitter.halfWidth_ *= .5f;
 		}
 		
 		internal override Particle emit(Graphic graphic, float lifeTime, float killTime) {
@@ -98,22 +98,21 @@ namespace Gfx {
 			position.x = RandomMgr.Instance.gen_.randFloatBetween( -halfWidth_, halfWidth_ );
 			position.y = RandomMgr.Instance.gen_.randFloatBetween( -halfHeight_, halfHeight_ );
 			//choose a random angle
-			float squirrel1 = RandomMgr.Instance.gen_.randFloat();
-			float angle = angleRng_.getValue(squirrel1);
+			float angleRand = RandomMgr.Instance.gen_.randFloat();
+			float angle = angleRng_.getValue(angleRand);
 
 			position += pos_;
 			angle += this.angle_;
 
 			//choose a random speed
-			float squirrel2 = RandomMgr.Instance.gen_.randFloat();
-			float speed = initialSpeed_.getValue( squirrel2 ) * scale_;
+			float speedRand = RandomMgr.Instance.gen_.randFloat();
+			float speed = initialSpeed_.getValue( speedRand ) * scale_;
 			//choose a random acceleration
-			float squirrel3 = RandomMgr.Instance.gen_.randFloat();
-			float accel = acceleration_.getValue( squirrel3 ) * scale_;
+			float accelRand = RandomMgr.Instance.gen_.randFloat();
+			float accel = acceleration_.getValue( accelRand ) * scale_;
 			//return particle
-			Particle ret = new Particle(graphic, position, lifeTime, killTime, 
-			                            angle, speed, accel, gravity_, orient_);
-			return ret;
+			return new Particle(graphic, position, lifeTime, killTime, 
+			                    angle, speed, accel, gravity_, orient_);
 		}
 		
 		public override System.Object Clone() { return new ParticleEmitterRectangle(this); }

@@ -85,7 +85,7 @@ namespace Gfx
         public VectorArt(ICurve2D curve, int precision, Color lineColor, float lineWidth)
         {
             // Converting to Color32 quantizes each channel to 0-255.
-            setAsCurveArt(curve, precision, (Color32)lineColor, lineWidth);
+            setAsCurveArt(curve, precision, lineColor, lineWidth);
         }
 
         public VectorArt(IList<Vector2> vertices, Color borderColor, float borderWidth) :
@@ -135,8 +135,7 @@ namespace Gfx
             // Outside game mode the definition is not applied, so no mesh objects are created.
             if (EditorUtilWrapper.IN_GAME_MODE)
             {
-                VectorArt vart = target as VectorArt;
-                val.define(vart);
+                val.define(target as VectorArt);
             }
         }
 
@@ -782,9 +781,8 @@ namespace Gfx
         public static int GetCurvePrecision(ICurve2D curve)
         {
             float approxLength = curve.getApproxLength();
-            int precision = approxLength < MINIMUM_CURVE_LENGTH ? MINIMUM_CURVE_PRECISION :
+            return approxLength < MINIMUM_CURVE_LENGTH ? MINIMUM_CURVE_PRECISION :
                                                     (int)(approxLength * CURVE_PRECISION_MULTIPLIER + 1);
-            return precision;
         }
 
         /// <summary>
