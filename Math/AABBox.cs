@@ -264,7 +264,7 @@ namespace Math
             var center = center_;
             // Shrinks the half size by a millionth so the result stays strictly inside for
             // containsPos; width 10 gives a limit of about 4.999995 from center.
-            float halfWidth = width_ * 0.999999f * 0.5f;
+            float halfWidth = width_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float x1 = center.x - halfWidth;
             if (pos.x < x1)
                 pos.x = x1;
@@ -274,7 +274,7 @@ namespace Math
                     pos.x = x2;
             }
 
-            float halfHeight = height_ * 0.999999f * 0.5f;
+            float halfHeight = height_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float y1 = center.y - halfHeight;
             if (pos.y < y1)
                 pos.y = y1;
@@ -292,7 +292,7 @@ namespace Math
         public Vector2 clampPosInsideCopy (Vector2 pos)
         {
             var center = center_;
-            float halfWidth = width_ * 0.999999f * 0.5f;
+            float halfWidth = width_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float x1 = center.x - halfWidth;
             if (pos.x < x1)
                 pos.x = x1;
@@ -302,7 +302,7 @@ namespace Math
                     pos.x = x2;
             }
 
-            float halfHeight = height_ * 0.999999f * 0.5f;
+            float halfHeight = height_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float y1 = center.y - halfHeight;
             if (pos.y < y1)
                 pos.y = y1;

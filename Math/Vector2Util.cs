@@ -137,7 +137,7 @@ namespace Math
         {
             // Collinear when the triangle's doubled signed area is near zero; the tolerance is
             // absolute, so large coordinates need much closer alignment.
-            return Mathf.Abs (Cross (first - vect, second - vect)) < 0.000001f;
+            return Mathf.Abs (Cross (first - vect, second - vect)) < MathUtil.EPSILON;
         }
 
         /// <summary>
