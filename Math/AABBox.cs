@@ -218,9 +218,8 @@ namespace Math
             // 5.
             float halfWidth = (r_ - l_) * 0.5f;
             float halfHeight = (b_ - t_) * 0.5f;
-            float length = halfWidth * halfWidth + halfHeight * halfHeight;
-            float res = Mathf.Sqrt (length);
-            return res;
+            float lengthSqrd = halfWidth * halfWidth + halfHeight * halfHeight;
+            return Mathf.Sqrt (lengthSqrd);
         }
 
         /// <summary>

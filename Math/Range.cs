@@ -70,8 +70,7 @@ namespace Math
             strStart = strStart.Substring (1);
             // remove ']' 
             strEnd = strEnd.Substring (0, strEnd.Length - 1);
-            var res = new Range (float.Parse (strStart), float.Parse (strEnd));
-            return res;
+            return new Range (float.Parse (strStart), float.Parse (strEnd));
         }
     }
 }
