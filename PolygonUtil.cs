@@ -44,7 +44,7 @@ public static class PolygonUtil
 		// This is a guard, not recursion. If 2*nv probes go by without clipping an ear, the
 		// polygon is taken as degenerate or self-intersecting, and the triangles found so far are
 		// returned.
-		int TRIANGLE_COUNT = 2 * nv;
+		int probesLeft = 2 * nv;
 		
 		// Recursively pare triangles from the polygon,
 		// until there is nothing left to pare
@@ -52,7 +52,7 @@ public static class PolygonUtil
         {
 	        // The post-decrement means a budget of 2*nv allows 2*nv probes, and the next probe
 	        // returns.
-	        if (0 >= (TRIANGLE_COUNT--))
+	        if (0 >= (probesLeft--))
 	        	// If we get here without running out of points,
 	        	// something is wrong with our input polygon
 	            return trgls.ToArray();
@@ -118,7 +118,7 @@ public static class PolygonUtil
 	            nv--;
 	
 	            // And reset our recursion limit
-	            TRIANGLE_COUNT = 2 * nv;
+	            probesLeft = 2 * nv;
 	        }
 	    }
 	    
