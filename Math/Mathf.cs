@@ -210,22 +210,22 @@ public class CustomTweener : ITweener
 		        // extra key frame.
 		        if(side*f1Side < 0)//In this case, f3 is not in the same side of (f1, f2) segment than the previous point: we must cut the curve in 2 parts
 		        {
-		        	Vector2 miFk = new Vector2(f1.x + f2.x, f1.y + f2.y);
-		        	miFk *= 0.5f;
+		        	Vector2 mid = new Vector2(f1.x + f2.x, f1.y + f2.y);
+		        	mid *= 0.5f;
 					//Linear factor for (f1, f2) segment
-					ctrlFactor = (miFk.x-f1.x)/v2.x;
+					ctrlFactor = (mid.x-f1.x)/v2.x;
 					//Projection control point, whose x is equal to mid point's x and y corresponds to the mid point of (f1, mid) segment
-					v1.y = f1.y + ctrlFactor*v2.y; v1.x = miFk.x;
-		        	bCurve = new BezierCurve2D(f1, v1, miFk);
+					v1.y = f1.y + ctrlFactor*v2.y; v1.x = mid.x;
+		        	bCurve = new BezierCurve2D(f1, v1, mid);
 		        	curves_.Add(bCurve);
 		        	keyFrames_.Add(f1);
 					//Linear factor for (f2, mid) segment
-		        	ctrlFactor = (f2.x-miFk.x)/v3.x;
+		        	ctrlFactor = (f2.x-mid.x)/v3.x;
 		        	//Same but with (mid, f2) segment
-		        	v1.y = f2.y - ctrlFactor*v3.y; v1.x = miFk.x;
-		        	bCurve = new BezierCurve2D(miFk, v1, f2);
+		        	v1.y = f2.y - ctrlFactor*v3.y; v1.x = mid.x;
+		        	bCurve = new BezierCurve2D(mid, v1, f2);
 		        	curves_.Add(bCurve);
-		        	keyFrames_.Add(miFk);
+		        	keyFrames_.Add(mid);
 		        } else if(v2.y*v3.x-v2.x*v3.y == 0)//(f1, f2) segment and (f2, f3) segment are colinear: just make a straight line from f1 to f2
 		        {
 					v1.x = f1.x + f2.x; v1.y = f1.y + f2.y;
