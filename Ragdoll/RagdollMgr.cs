@@ -92,8 +92,8 @@ namespace Ragdoll
 
          // The wall art runs 250 units past the arena edge and 1000 either way along it. It is
          // placed half its width outside the edge, so its inner side lines up with the edge.
-         sideWallArt_ = new VectorArt( -250, SPD_ATTENUATION_LIMIT, -1000, 1000, ColorUtil.CLEAR, 0, ColorUtil.BLACK );
-         topWallArt_ = new VectorArt( -1000, 1000, -250, SPD_ATTENUATION_LIMIT, ColorUtil.CLEAR, 0, ColorUtil.BLACK );
+         sideWallArt_ = new VectorArt( -250, 250, -1000, 1000, ColorUtil.CLEAR, 0, ColorUtil.BLACK );
+         topWallArt_ = new VectorArt( -1000, 1000, -250, 250, ColorUtil.CLEAR, 0, ColorUtil.BLACK );
 
          lWallObj_ = new GraphicSceneObject( sideWallArt_, SceneType.COMBAT, Vector2Util.ZERO, ZGroup.BORDERS );
          rWallObj_ = new GraphicSceneObject( sideWallArt_, SceneType.COMBAT, Vector2Util.ZERO, ZGroup.BORDERS );
