@@ -606,7 +606,7 @@ namespace Ragdoll
 
          // The overlap is scaled up slightly so the correction lands just outside the shape rather
          // than exactly on its surface.
-         overlap *= 1.000001f;
+         overlap *= MathUtil.ONE_PLUS_EPSILON;
 
          float dist = Vector2Util.Dot( currParticle_.dir_, axis_ );
 
