@@ -464,7 +464,7 @@ namespace Ragdoll {
 
                 // The tail grows by 1 unit for every 65 units of speed and is capped at
                 // MAX_PARTICLE_LENGTH. For example, a speed of 65 gives about 0.87 + 1.
-                float length = MathUtil.HALF_SQRT_3 + (p.speed_ / FRICTION);
+                float length = MathUtil.HALF_SQRT_3 + (p.speed_ / RagdollParticle.GRAPHIC_STRETCH_SPEED);
                 if (length > MAX_PARTICLE_LENGTH) {
                     length = MAX_PARTICLE_LENGTH;
                 }
@@ -524,7 +524,7 @@ namespace Ragdoll {
                 colors[i2] = alphaUnchangedColor;
                 colors[i3] = alphaUnchangedColor;
 
-                float length = 1f + (p.speed_ / FRICTION);
+                float length = 1f + (p.speed_ / RagdollParticle.GRAPHIC_STRETCH_SPEED);
                 if (length > MAX_PARTICLE_LENGTH) {
                     length = MAX_PARTICLE_LENGTH;
                 }
