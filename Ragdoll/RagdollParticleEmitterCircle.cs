@@ -21,9 +21,7 @@ namespace Ragdoll
 
       public override float getSpeed() {
          float r = MathUtil.Rand();
-         float speed = initialSpeed_.getValue( r )*scale_;
-
-         return speed;
+         return initialSpeed_.getValue( r )*scale_;
       }
 
       internal override RagdollParticle emit( float lifeTime, float killTime ) {
@@ -50,17 +48,13 @@ namespace Ragdoll
          emitSpd_.x = cos*speed;
          emitSpd_.y = sin*speed;
 
-         RagdollParticle p = new RagdollParticle( lifeTime, killTime, emitPos_, emitSpd_ );
-
-         return p;
+         return new RagdollParticle( lifeTime, killTime, emitPos_, emitSpd_ );
       }
 
       public override object Clone() {
          // The clone keeps the radius and speed range only. Position, angle and scale go back to
          // their defaults.
-         RagdollParticleEmitterCircle threeEmitter = new RagdollParticleEmitterCircle( radius_, initialSpeed_ );
-
-         return threeEmitter;
+         return new RagdollParticleEmitterCircle( radius_, initialSpeed_ );
       }
    }
 }
