@@ -78,18 +78,18 @@ namespace Ragdoll {
     private static void SetColor(object target, Color val) {
         // The as cast gives null when target is some other type, and the next line would then
         // throw.
-        RagdollParticleType go = target as RagdollParticleType;
+        RagdollParticleType self = target as RagdollParticleType;
 
         // Moves the colour 75/255 of the way toward white.
-        go.color_ = val.LightenedCopy(0.294117647058824f); // 75 out of 255
-        go.totalParticles_.order();
+        self.color_ = val.LightenedCopy(0.294117647058824f); // 75 out of 255
+        self.totalParticles_.order();
 
-        go.emissionDuration_ = PARTICLE_EMISSION_DURATION;
-        go.emissionRate_ = go.totalParticles_.end_ / PARTICLE_EMISSION_DURATION;
+        self.emissionDuration_ = PARTICLE_EMISSION_DURATION;
+        self.emissionRate_ = self.totalParticles_.end_ / PARTICLE_EMISSION_DURATION;
 
-        go.emitter_ = new RagdollParticleEmitterCircle(5, go.particleLifeTime_);
-        go.particleLifeTime_ = PARTICLE_LIFETIME_RANGE;
-        go.alphaProgression_ = PARTICLE_ALPHA_PROGRESSION;
+        self.emitter_ = new RagdollParticleEmitterCircle(5, self.particleLifeTime_);
+        self.particleLifeTime_ = PARTICLE_LIFETIME_RANGE;
+        self.alphaProgression_ = PARTICLE_ALPHA_PROGRESSION;
     }
 
         internal RagdollParticleEmitter createEmitter() {
