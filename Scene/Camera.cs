@@ -147,14 +147,14 @@ public class Camera
   {
     Vector2 correction = Vector2.zero;
 
-    if( vField_.l_ < bounds_.l_ - 0.000001f )
+    if( vField_.l_ < bounds_.l_ - MathUtil.EPSILON )
       correction.x = bounds_.l_ - vField_.l_;
-    else if( vField_.r_ > bounds_.r_ + 0.000001f )
+    else if( vField_.r_ > bounds_.r_ + MathUtil.EPSILON )
       correction.x = bounds_.r_ - vField_.r_;
 
-    if( vField_.t_ < bounds_.t_ - 0.000001f )
+    if( vField_.t_ < bounds_.t_ - MathUtil.EPSILON )
       correction.y = bounds_.t_ - vField_.t_;
-    else if( vField_.b_ > bounds_.b_ + 0.000001f )
+    else if( vField_.b_ > bounds_.b_ + MathUtil.EPSILON )
       correction.y = bounds_.b_ - vField_.b_;
 
     vField_.move( correction );
