@@ -218,9 +218,8 @@ namespace Math
             // 5.
             float halfWidth = (r_ - l_) * 0.5f;
             float halfHeight = (b_ - t_) * 0.5f;
-            float length = halfWidth * halfWidth + halfHeight * halfHeight;
-            float res = Mathf.Sqrt (length);
-            return res;
+            float lengthSqrd = halfWidth * halfWidth + halfHeight * halfHeight;
+            return Mathf.Sqrt (lengthSqrd);
         }
 
         /// <summary>
@@ -264,7 +263,7 @@ namespace Math
             var center = center_;
             // Shrinks the half size by a millionth so the result stays strictly inside for
             // containsPos; width 10 gives a limit of about 4.999995 from center.
-            float halfWidth = width_ * 0.999999f * 0.5f;
+            float halfWidth = width_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float x1 = center.x - halfWidth;
             if (pos.x < x1)
                 pos.x = x1;
@@ -274,7 +273,7 @@ namespace Math
                     pos.x = x2;
             }
 
-            float halfHeight = height_ * 0.999999f * 0.5f;
+            float halfHeight = height_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float y1 = center.y - halfHeight;
             if (pos.y < y1)
                 pos.y = y1;
@@ -292,7 +291,7 @@ namespace Math
         public Vector2 clampPosInsideCopy (Vector2 pos)
         {
             var center = center_;
-            float halfWidth = width_ * 0.999999f * 0.5f;
+            float halfWidth = width_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float x1 = center.x - halfWidth;
             if (pos.x < x1)
                 pos.x = x1;
@@ -302,7 +301,7 @@ namespace Math
                     pos.x = x2;
             }
 
-            float halfHeight = height_ * 0.999999f * 0.5f;
+            float halfHeight = height_ * MathUtil.ONE_MINUS_EPSILON * 0.5f;
             float y1 = center.y - halfHeight;
             if (pos.y < y1)
                 pos.y = y1;
